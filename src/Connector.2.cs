@@ -6,55 +6,14 @@ using System.Windows.Forms;
 using System.Diagnostics;
 
 using FSConnectorEntities;
-using InteropPMDG;
-using InteropTFDi_MD11;
-using InteropTFDi_B717;
-using InteropMadLines_A350;
-using InteropFlybywire_A380;
+using static FSConnector.InteropPMDG;
+using static FSConnector.InteropTFDi_MD11;
+using static FSConnector.InteropTFDi_B717;
 
 namespace FSConnector
 {
     public partial class Connector
     {
-        /// <summary>
-        /// Set on the first exception caught in SignalProcFunc_PMDG_B777X_MSFS. From then on, later
-        /// exceptions there are not logged, so a fault that repeats on every message writes to the
-        /// log only once. Nothing shown resets it.
-        /// </summary>
-        private bool exceptionSignalProcFunc_PMDG_B777X_MSFS_Caught = false;
-
-        /// <summary>
-        /// Same one-shot logging guard as above, for SignalProcFunc_TFDi_B717.
-        /// </summary>
-        private bool exceptionSignalProcFunc_TFDi_B717 = false;
-        /// <summary>
-        /// Same one-shot logging guard as above, for SignalProcFunc_TFDi_MD11.
-        /// </summary>
-        private bool exceptionSignalProcFunc_TFDi_MD11 = false;
-
-        /// <summary>
-        /// A single SimConnect session is shared by all aircraft. Each Init_ method cleans up the
-        /// previous one before creating its own.
-        /// </summary>
-        private SimConnect simConnectCommunicator = null;
-
-        /// <summary>
-        /// Keeps the last full B777X state block. Unlike the CDU objects, it is filled through
-        /// SetSource rather than field by field.
-        /// </summary>
-        private PMDG_B777X_MSFS_DataRef pmdg_B777X_StateData = new PMDG_B777X_MSFS_DataRef();
-        private CDUData pmdg_B777X_CDUL = null;
-        private CDUData pmdg_B777X_CDUC = null;
-        private CDUData pmdg_B777X_CDUR = null;
-
-        private CDUData tfdi_B717_CDUL = null;
-        private CDUData tfdi_B717_CDUR = null;
-
-        private CDUData tfdi_MD11_CDUL = null;
-        private CDUData tfdi_MD11_CDUC = null;
-        private CDUData tfdi_MD11_CDUR = null;
-        
-
         /// <summary>
         /// Handles SimConnect messages for the PMDG 777X. One state block carries the lights of all
         /// three CDUs, and each CDU screen arrives as its own client data request. All three CDU
@@ -82,12 +41,12 @@ namespace FSConnector
                         {
                             SIMCONNECT_RECV_CLIENT_DATA clientData = (SIMCONNECT_RECV_CLIENT_DATA)pData;
 
-                            switch ((PMDG_B777X_MSFS_ClientIDs)clientData.dwRequestID)
+                            switch ((PMDG_B777X_MSFS_DataRequestIDs)clientData.dwRequestID)
                             {
                                 // The Once request and the Changed request deliver the same
                                 // layout, so one branch decodes both.
-                                case PMDG_B777X_MSFS_ClientIDs.CDU_L_StateOnce:   // Both: LStateOnce and LStateChanged had the same pCount and StateOnce only has to be disabled once it is on for StateChanged!
-                                case PMDG_B777X_MSFS_ClientIDs.CDU_L_StateChanged:
+                                case PMDG_B777X_MSFS_DataRequestIDs.DataRequestOnce:   // Both: LStateOnce and LStateChanged had the same pCount and StateOnce only has to be disabled once it is on for StateChanged!
+                                case PMDG_B777X_MSFS_DataRequestIDs.DataRequestUpdate:
                                     PMDG_B777X_MSFS_Data stateData = (PMDG_B777X_MSFS_Data)clientData.dwData[0];
 
 
@@ -130,8 +89,8 @@ namespace FSConnector
                                     CallOnSetStateData_B777X();
                                     break;
 
-                                case PMDG_B777X_MSFS_ClientIDs.CDU_L_ScreenOnce:   // Both: LScreenOnce and LScreenChanged had the same pCount and ScreenOnce only has to be disabled once it is on for ScreenChanged!
-                                case PMDG_B777X_MSFS_ClientIDs.CDU_L_ScreenChanged:
+                                case PMDG_B777X_MSFS_DataRequestIDs.CDULDataRequestRepetitive:   // Both: LScreenOnce and LScreenChanged had the same pCount and ScreenOnce only has to be disabled once it is on for ScreenChanged!
+                                case PMDG_B777X_MSFS_DataRequestIDs.CDULDataRequestUpdate:
                                     PMDG_B777X_CDU_Screen stateGCDUL = (PMDG_B777X_CDU_Screen)clientData.dwData[0];
 
                                     // Cells are copied index for index, so the local Cells array
@@ -150,8 +109,8 @@ namespace FSConnector
                                     pmdg_B777X_CDUL.IsPowered = stateGCDUL.Powered;
                                     break;
 
-                                case PMDG_B777X_MSFS_ClientIDs.CDU_R_ScreenOnce:   // Both: RScreenOnce and RScreenChanged had the same pCount and ScreenOnce only has to be disabled once it is on for ScreenChanged!
-                                case PMDG_B777X_MSFS_ClientIDs.CDU_R_ScreenChanged:
+                                case PMDG_B777X_MSFS_DataRequestIDs.CDURDataRequestRepetitive:   // Both: RScreenOnce and RScreenChanged had the same pCount and ScreenOnce only has to be disabled once it is on for ScreenChanged!
+                                case PMDG_B777X_MSFS_DataRequestIDs.CDURDataRequestUpdate:
                                     PMDG_B777X_CDU_Screen stateGCDUR = (PMDG_B777X_CDU_Screen)clientData.dwData[0];
 
                                     for (int i = 0; i < stateGCDUR.Cells.Length; i++)
@@ -164,8 +123,8 @@ namespace FSConnector
                                     pmdg_B777X_CDUR.IsPowered = stateGCDUR.Powered;
                                     break;
 
-                                case PMDG_B777X_MSFS_ClientIDs.CDU_C_ScreenOnce:   // Both: CScreenOnce and CScreenChanged had the same pCount and ScreenOnce only has to be disabled once it is on for ScreenChanged!
-                                case PMDG_B777X_MSFS_ClientIDs.CDU_C_ScreenChanged:
+                                case PMDG_B777X_MSFS_DataRequestIDs.CDUCDataRequestRepetitive:   // Both: CScreenOnce and CScreenChanged had the same pCount and ScreenOnce only has to be disabled once it is on for ScreenChanged!
+                                case PMDG_B777X_MSFS_DataRequestIDs.CDUCDataRequestUpdate:
                                     PMDG_B777X_CDU_Screen stateGCDUC = (PMDG_B777X_CDU_Screen)clientData.dwData[0];
 
                                     for (int i = 0; i < stateGCDUC.Cells.Length; i++)

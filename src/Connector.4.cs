@@ -35,7 +35,7 @@ namespace FSConnector
                                     break;
                                 }
                             case InteropMaddogX.MaddogX_RequestIDs.CDU1_Data_StateOnce:
-                            case InteropMaddogX.MaddogX_RequestIDs.CDU1_Data_StateRefresh:
+                            case InteropMaddogX.MaddogX_RequestIDs.CDU1_Data_StateChanged:
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.CDU1_Data_StateOnce!");
 
@@ -85,7 +85,7 @@ namespace FSConnector
 
                             // ============================================================================
                             case InteropMaddogX.MaddogX_RequestIDs.CDU2_Data_StateOnce:
-                            case InteropMaddogX.MaddogX_RequestIDs.CDU2_Data_StateRefresh:
+                            case InteropMaddogX.MaddogX_RequestIDs.CDU2_Data_StateChanged:
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.CDU2_Data_StateOnce!");
 
@@ -128,7 +128,7 @@ namespace FSConnector
 
                             // ============================================================================
                             case InteropMaddogX.MaddogX_RequestIDs.CDU1_Data2_StateOnce:
-                            case InteropMaddogX.MaddogX_RequestIDs.CDU1_Data2_StateRefresh:
+                            case InteropMaddogX.MaddogX_RequestIDs.CDU1_Data2_StateChanged:
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.CDU1_Data2_StateOnce!");
 
@@ -177,7 +177,7 @@ namespace FSConnector
 
                             // ============================================================================
                             case InteropMaddogX.MaddogX_RequestIDs.CDU2_Data2_StateOnce:
-                            case InteropMaddogX.MaddogX_RequestIDs.CDU2_Data2_StateRefresh:
+                            case InteropMaddogX.MaddogX_RequestIDs.CDU2_Data2_StateChanged:
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.CDU2_Data2_StateOnce!");
 
@@ -221,8 +221,8 @@ namespace FSConnector
 
 
                             // ============================================================================
-                            case InteropMaddogX.MaddogX_RequestIDs.PMSDataRequestOnce:
-                            case InteropMaddogX.MaddogX_RequestIDs.PMSDataRequestUpdate:
+                            case InteropMaddogX.MaddogX_RequestIDs.PMS_Data_StateOnce:
+                            case InteropMaddogX.MaddogX_RequestIDs.PMS_Data_StateChanged:
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.PMS_Data_StateOnce!");
 
@@ -482,7 +482,7 @@ namespace FSConnector
                                 break;
 
                             case InteropPMDG.PMDG_B747_DataRequestIDs.CDULDataRequestRepetitive:
-                            case InteropPMDG.PMDG_B747_DataRequestIDs.CDULDataRequestOnce:
+                            case InteropPMDG.PMDG_B747_DataRequestIDs.CDULDataRequestUpdate:
                                 FSConnectorEntities.CDUData screenData1 = pmdg_B747_CDUL;
                                 // The payload may arrive as either the legacy or the current
                                 // screen struct. The type check picks the matching SetCDUData
@@ -502,7 +502,7 @@ namespace FSConnector
                                 break;
 
                             case InteropPMDG.PMDG_B747_DataRequestIDs.CDURDataRequestRepetitive:
-                            case InteropPMDG.PMDG_B747_DataRequestIDs.CDURDataRequestOnce:
+                            case InteropPMDG.PMDG_B747_DataRequestIDs.CDURDataRequestUpdate:
                                 FSConnectorEntities.CDUData screenData2 = pmdg_B747_CDUR;
                                 object o2 = ((object[])(pObjData.dwData))[0];
                                 if (o2 is InteropPMDG.PMDG_B747_CDU_Screen_Legacy)
@@ -518,7 +518,7 @@ namespace FSConnector
                                 break;
 
                             case InteropPMDG.PMDG_B747_DataRequestIDs.CDUCDataRequestRepetitive:
-                            case InteropPMDG.PMDG_B747_DataRequestIDs.CDUCDataRequestOnce:
+                            case InteropPMDG.PMDG_B747_DataRequestIDs.CDUCDataRequestUpdate:
                                 FSConnectorEntities.CDUData screenData3 = pmdg_B747_CDUC;
                                 object o3 = ((object[])(pObjData.dwData))[0];
                                 if (o3 is InteropPMDG.PMDG_B747_CDU_Screen_Legacy)

@@ -419,6 +419,48 @@ namespace FSConnector
             messageLog.Add("In TryConnect: Returning false!"); // should never reach this statement..
             return false;
         }
+
+        /// <summary>
+        /// Subscribes the init connection to what SignalProcFuncInit and
+        /// SetTargetFlightControlPositions read: the sim start and pause events, the yoke axes (each
+        /// in its own input group at default priority) and the aircraft and flight control data.
+        /// </summary>
+        public void SimConnectInit()
+        {
+            try
+            {
+                this.simConnectInit.SubscribeToSystemEvent(MainEvents.EVENT_SIM_START, "SimStart");
+                this.simConnectInit.SubscribeToSystemEvent(MainEvents.EVENT_PAUSED, "Pause");
+
+                this.simConnectInit.MapClientEventToSimEvent(MainEvents.CONTROL_Aileron, "AXIS_AILERONS_SET");
+                this.simConnectInit.MapClientEventToSimEvent(MainEvents.CONTROL_Elevator, "AXIS_ELEVATOR_SET");
+                this.simConnectInit.MapClientEventToSimEvent(MainEvents.CONTROL_Rudder, "AXIS_RUDDER_SET");
+                this.simConnectInit.AddClientEventToNotificationGroup(Input_Group.Aileron, MainEvents.CONTROL_Aileron, true);
+                this.simConnectInit.AddClientEventToNotificationGroup(Input_Group.Elevator, MainEvents.CONTROL_Elevator, true);
+                this.simConnectInit.AddClientEventToNotificationGroup(Input_Group.Rudder, MainEvents.CONTROL_Rudder, true);
+                this.simConnectInit.SetNotificationGroupPriority(Input_Group.Aileron, SimConnect.SIMCONNECT_GROUP_PRIORITY_DEFAULT);
+                this.simConnectInit.SetNotificationGroupPriority(Input_Group.Elevator, SimConnect.SIMCONNECT_GROUP_PRIORITY_DEFAULT);
+                this.simConnectInit.SetNotificationGroupPriority(Input_Group.Rudder, SimConnect.SIMCONNECT_GROUP_PRIORITY_DEFAULT);
+
+                this.simConnectInit.AddToDataDefinition(DEFINITIONS.FSAircraftData, "PLANE LATITUDE", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, 0);
+                this.simConnectInit.AddToDataDefinition(DEFINITIONS.FSAircraftData, "PLANE LONGITUDE", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, 0);
+                this.simConnectInit.AddToDataDefinition(DEFINITIONS.FSAircraftData, "PLANE ALTITUDE", "feet", SIMCONNECT_DATATYPE.FLOAT64, 0, 0);
+                this.simConnectInit.AddToDataDefinition(DEFINITIONS.FSAircraftData, "PLANE HEADING DEGREES TRUE", "degrees", SIMCONNECT_DATATYPE.FLOAT64, 0, 0);
+                this.simConnectInit.RegisterDataDefineStruct<FSAircraftData>(DEFINITIONS.FSAircraftData);
+                this.simConnectInit.RequestDataOnSimObject(DATA_REQUESTS.RequestAircraftData, DEFINITIONS.FSAircraftData, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_PERIOD.SIM_FRAME, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+
+                this.simConnectInit.AddToDataDefinition(DEFINITIONS.FSFlightControls, "AILERON POSITION", "position", SIMCONNECT_DATATYPE.FLOAT64, 0, 0);
+                this.simConnectInit.AddToDataDefinition(DEFINITIONS.FSFlightControls, "ELEVATOR POSITION", "position", SIMCONNECT_DATATYPE.FLOAT64, 0, 0);
+                this.simConnectInit.AddToDataDefinition(DEFINITIONS.FSFlightControls, "ELEVATOR TRIM POSITION", "radians", SIMCONNECT_DATATYPE.FLOAT64, 0, 0);
+                this.simConnectInit.RegisterDataDefineStruct<FlightControlSurfacePosition>(DEFINITIONS.FSFlightControls);
+                this.simConnectInit.RequestDataOnSimObject(DATA_REQUESTS.RequestFlightControls, DEFINITIONS.FSFlightControls, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_PERIOD.SIM_FRAME, SIMCONNECT_DATA_REQUEST_FLAG.CHANGED, 0, 0, 0);
+            }
+            catch (Exception ex)
+            {
+                renlaRen.renlaRenProgram.LogMessage($"Exception: { ex.ToString()}");
+                throw ex;
+            }
+        }
         #endregion
 
         #region Get Status
@@ -448,53 +490,53 @@ namespace FSConnector
                     connectionSupported = true;
                     switch (type)
                     {
-                        case AircraftType.PMDG737NGX:
+                        case AircraftType.PMDG_737_NGX:
                             statusText = "Connected to PMDG 737 NGX";
                             break;
-                        case AircraftType.PMDG_737_600_700_800_900:
+                        case AircraftType.PMDG_737_NG3:
                             statusText = "Connected to PMDG 737 NGXu";
                             break;
-                        case AircraftType.PMDG_777_200:
-                        case AircraftType.PMDG_777_300:
+                        case AircraftType.PMDG_777X:
+                        case AircraftType.PMDG_777X_MSFS:
                             statusText = "Connected to PMDG 777X";
                             break;
-                        case AircraftType.PMDG737NGXu:
+                        case AircraftType.PMDG_747_400:
                             statusText = "Connected to PMDG 747 v3";
                             break;
-                        case AircraftType.Maddog_X:
+                        case AircraftType.MaddogX:
                             statusText = "Connected to Maddog X";
                             break;
-                        case AircraftType.Aerosoft_CRJ:
+                        case AircraftType.ASCRJ:
                             statusText = "Connected to Aerosoft CRJ";
                             break;
-                        case AircraftType.Aerosoft_CRJ_Professional:
+                        case AircraftType.ASCRJPRO:
                             statusText = "Connected to Aerosoft CRJ Professional";
                             break;
-                        case AircraftType.TFDi_717:
+                        case AircraftType.TFDi_B717:
                             statusText = "Connected to TFDi 717";
                             break;
                         case AircraftType.QualityWings_787:
                             statusText = "Connected to QualityWings 787";
                             break;
-                        case AircraftType.QualityWings_787_HD:
+                        case AircraftType.QualityWings_787_HiRes:
                             statusText = "Connected to QualityWings 787 (HD)";
                             break;
-                        case AircraftType.Aerosoft_Airbus_A320_X:
+                        case AircraftType.Aerosoft_A320:
                             statusText = "Connected to Aerosoft A318-A321 Pro";
                             break;
-                        case AircraftType.FlightSimLabs_Airbus_320:
+                        case AircraftType.FSLabs_A32X:
                             statusText = "Connected to FlightSimLabs A319-A321";
                             break;
-                        case AircraftType.Aerosoft_Airbus_A330_X:
+                        case AircraftType.Aerosoft_A330:
                             statusText = "Connected to Aerosoft A330 Pro";
                             break;
-                        case AircraftType.Majestic_DHC8_Q400:
+                        case AircraftType.Majestic_Q400:
                             statusText = "Connected to Majestic MJC Q400";
                             break;
                         case AircraftType.TFDi_MD11:
                             statusText = "Connected to TFDi MD-11";
                             break;
-                        case AircraftType.IFly_737_MAX:
+                        case AircraftType.iFly_B737MAX:
                             statusText = "Connected to iFly 737-MAX";
                             break;
                         // While connected but no aircraft has been detected, the status still

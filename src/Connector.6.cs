@@ -381,9 +381,15 @@ namespace FSConnector
                                     this.Init_PMDG_B747();
                             }
                             else if (state.szString.Contains("PMDG 777", StringComparison.InvariantCultureIgnoreCase)) {
-                                newAircraftType = AircraftType.PMDG_777X;
-                                if (newAircraftType != this.currentAircraft)
-                                    this.Init_PMDG_B777X();
+                                // MSFS reports the loaded aircraft's aircraft.cfg, FSX and P3D its .air file.
+                                bool isMSFS = state.szString.Contains("aircraft.cfg", StringComparison.InvariantCultureIgnoreCase);
+                                newAircraftType = isMSFS ? AircraftType.PMDG_777X_MSFS : AircraftType.PMDG_777X;
+                                if (newAircraftType != this.currentAircraft) {
+                                    if (isMSFS)
+                                        this.Init_PMDG_B777X_MSFS();
+                                    else
+                                        this.Init_PMDG_B777X();
+                                }
                             }
                             else if (state.szString.Contains("PMDG", StringComparison.InvariantCultureIgnoreCase) && state.szString.Contains("737", StringComparison.InvariantCultureIgnoreCase) && (state.szString.Contains("PMDG 737-BBJ", StringComparison.InvariantCulture) || state.szString.Contains("NGXu", StringComparison.InvariantCultureIgnoreCase))) {
                                 newAircraftType = AircraftType.PMDG_737_NG3;

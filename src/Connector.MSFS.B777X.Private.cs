@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using FSConnectorEntities;
-using InteropPMDG;
+using static FSConnector.InteropPMDG;
 using Microsoft.FlightSimulator.SimConnect;
 
 namespace FSConnector
@@ -197,7 +197,7 @@ namespace FSConnector
                                         CallOnSetStateData_B777X();
                                         break;
                                     }
-                                case PMDG_B777X_DataRequestIDs.CDULDataRequestOnce:
+                                case PMDG_B777X_DataRequestIDs.CDULDataRequestUpdate:
                                 case PMDG_B777X_DataRequestIDs.CDULDataRequestRepetitive:
                                     {
                                         PMDG_B777X_CDU_Screen cdu = (PMDG_B777X_CDU_Screen)data.dwData[0];
@@ -218,7 +218,7 @@ namespace FSConnector
                                         pmdg_B777X_CDUL.IsPowered = cdu.Powered;
                                         break;
                                     }
-                                case PMDG_B777X_DataRequestIDs.CDURDataRequestOnce:
+                                case PMDG_B777X_DataRequestIDs.CDURDataRequestUpdate:
                                 case PMDG_B777X_DataRequestIDs.CDURDataRequestRepetitive:
                                     {
                                         PMDG_B777X_CDU_Screen cdu = (PMDG_B777X_CDU_Screen)data.dwData[0];
@@ -231,7 +231,7 @@ namespace FSConnector
                                         pmdg_B777X_CDUR.IsPowered = cdu.Powered;
                                         break;
                                     }
-                                case PMDG_B777X_DataRequestIDs.CDUCDataRequestOnce:
+                                case PMDG_B777X_DataRequestIDs.CDUCDataRequestUpdate:
                                 case PMDG_B777X_DataRequestIDs.CDUCDataRequestRepetitive:
                                     {
                                         PMDG_B777X_CDU_Screen cdu = (PMDG_B777X_CDU_Screen)data.dwData[0];
@@ -418,7 +418,7 @@ namespace FSConnector
                                         CallOnSetStateData_B737NG3();
                                         break;
                                     }
-                                case PMDG_NGX_DataRequestIDs.CDULDataRequestOnce:
+                                case PMDG_NGX_DataRequestIDs.CDULDataRequestUpdate:
                                 case PMDG_NGX_DataRequestIDs.CDULDataRequestRepetitive:
                                     {
                                         PMDG_NGX_CDU_Screen cdu = (PMDG_NGX_CDU_Screen)data.dwData[0];
@@ -433,7 +433,7 @@ namespace FSConnector
                                         pmdg_B737NGX_CDUL.IsPowered = cdu.Powered;
                                         break;
                                     }
-                                case PMDG_NGX_DataRequestIDs.CDURDataRequestOnce:
+                                case PMDG_NGX_DataRequestIDs.CDURDataRequestUpdate:
                                 case PMDG_NGX_DataRequestIDs.CDURDataRequestRepetitive:
                                     {
                                         PMDG_NGX_CDU_Screen cdu = (PMDG_NGX_CDU_Screen)data.dwData[0];
