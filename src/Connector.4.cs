@@ -254,10 +254,10 @@ namespace FSConnector
                                     {
                                         for (int currentColumn = 0; currentColumn < maddogX_PMS.ColumnCount; currentColumn++)
                                         {
-                                            // Row-major layout: the cell for row r and column c is
-                                            // r * ColumnCount + c. For example, with 10 columns,
-                                            // row 2 column 3 is cell 23.
-                                            int cellIndex = currentRow * maddogX_PMS.ColumnCount + currentColumn;
+                                            // Column-major layout, as in every CDUData: the cell for
+                                            // row r and column c is c * RowCount + r. For example,
+                                            // with 4 rows, row 2 column 3 is cell 14.
+                                            int cellIndex = currentColumn * maddogX_PMS.RowCount + currentRow;
                                             maddogX_PMS.Cells[cellIndex].Symbol = dataChars[currentRow][currentColumn];
                                         }
                                     }

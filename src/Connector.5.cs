@@ -109,7 +109,10 @@ namespace FSConnector
                     if (pl.Count == 1)
                     {
                         renlaRen.renlaRenProgram.LogMessage("WatchDog looking for process: " + pl[0].ProcessName);
-                        pl[0].WaitForExit();
+                        // Polled: under Mono, WaitForExit returns at once for a process that
+                        // this one did not start.
+                        while (!pl[0].HasExited)
+                            Thread.Sleep(250);
                         renlaRen.renlaRenProgram.LogMessage("WatchDog detected process has closed!");
                         try
                         {
