@@ -7,6 +7,7 @@ using System.Collections;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using FSConnectorEntities;
 using FSConnectorEntities.FlightControls;
@@ -133,8 +134,8 @@ namespace Host
             if (value is IEnumerable)
                 return "[" + string.Join(", ", ((IEnumerable)value).Cast<object>().Select(Format)) + "]";
 
-            var members = type.GetProperties().Where(p => p.GetIndexParameters().Length == 0 && p.Name != "Cells").Select(p => p.Name + "=" + Format(p.GetValue(value)))
-                .Concat(type.GetFields().Select(f => f.Name + "=" + Format(f.GetValue(value))));
+            var members = type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0 && p.Name != "Cells").Select(p => p.Name + "=" + Format(p.GetValue(value)))
+                .Concat(type.GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + Format(f.GetValue(value))));
             string text = "{" + string.Join(", ", members) + "}";
 
             var cdu = value as CDUData;
