@@ -52,36 +52,50 @@ namespace FSConnectorEntities.IO
         private void Serve()
         {
             var formatter = new BinaryFormatter();
+            NamedPipeServerStream pipe = this.NewPipe();
             while (!this.disposed)
             {
+                NamedPipeServerStream connected = pipe;
                 try
                 {
-                    using (var pipe = new NamedPipeServerStream(this.serverName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances))
-                    {
-                        pipe.WaitForConnection();
-                        if (this.disposed)
-                            break;
+                    connected.WaitForConnection();
+                    // The next instance keeps the name served while this one answers: a caller
+                    // that connects meanwhile waits for it instead of being reset.
+                    pipe = this.NewPipe();
+                    if (this.disposed)
+                        break;
 
-                        object answer;
-                        try
-                        {
-                            var args = new BaseCommandEventArgs((BaseCommand)formatter.Deserialize(pipe));
-                            this.CommandReceived?.Invoke(this, args);
-                            answer = args.Response ?? new StandardResponse();
-                        }
-                        catch (Exception ex)
-                        {
-                            answer = ex;
-                        }
-                        formatter.Serialize(pipe, answer);
-                        pipe.Flush();
+                    object answer;
+                    try
+                    {
+                        var args = new BaseCommandEventArgs((BaseCommand)formatter.Deserialize(connected));
+                        this.CommandReceived?.Invoke(this, args);
+                        answer = args.Response ?? new StandardResponse();
                     }
+                    catch (Exception ex)
+                    {
+                        answer = ex;
+                    }
+                    formatter.Serialize(connected, answer);
+                    connected.Flush();
                 }
                 catch (Exception)
                 {
                     // A caller that went away before its answer costs only its own connection.
                 }
+                finally
+                {
+                    connected.Dispose();
+                    if (pipe == connected)
+                        pipe = this.NewPipe();
+                }
             }
+            pipe.Dispose();
+        }
+
+        private NamedPipeServerStream NewPipe()
+        {
+            return new NamedPipeServerStream(this.serverName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances);
         }
 
         public void Dispose()

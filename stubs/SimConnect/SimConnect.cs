@@ -179,6 +179,7 @@ namespace Microsoft.FlightSimulator.SimConnect
 
         public void RequestClientData(Enum ClientDataID, Enum RequestID, Enum DefineID, SIMCONNECT_CLIENT_DATA_PERIOD Period, SIMCONNECT_CLIENT_DATA_REQUEST_FLAG Flags, uint origin, uint interval, uint limit)
         {
+            this.sendId++;
             if (this.IsKnown(this.clientDataNames, ClientDataID, 1) && this.IsKnown(this.clientDefinitions, DefineID, 3))
                 this.requests.Add(new Request { RequestId = Id(RequestID), DefineId = Id(DefineID), Area = this.clientDataNames[Id(ClientDataID)], Once = Period == SIMCONNECT_CLIENT_DATA_PERIOD.ONCE });
         }
@@ -188,6 +189,7 @@ namespace Microsoft.FlightSimulator.SimConnect
         /// </summary>
         public void SetClientData(Enum ClientDataID, Enum DefineID, SIMCONNECT_CLIENT_DATA_SET_FLAG Flags, uint dwReserved, object pDataSet)
         {
+            this.sendId++;
             if (!this.IsKnown(this.clientDataNames, ClientDataID, 1) || !this.IsKnown(this.clientDefinitions, DefineID, 2))
                 return;
             string area = this.clientDataNames[Id(ClientDataID)];
@@ -226,6 +228,7 @@ namespace Microsoft.FlightSimulator.SimConnect
 
         public void TransmitClientEvent(uint ObjectID, Enum EventID, uint dwData, Enum GroupID, SIMCONNECT_EVENT_FLAG Flags)
         {
+            this.sendId++;
             if (this.IsKnown(this.clientEvents, EventID, 2))
                 this.Send("TransmitClientEvent " + this.clientEvents[Id(EventID)] + " " + dwData);
         }
@@ -237,6 +240,7 @@ namespace Microsoft.FlightSimulator.SimConnect
 
         public void AddClientEventToNotificationGroup(Enum GroupID, Enum EventID, bool bMaskable)
         {
+            this.sendId++;
             if (this.IsKnown(this.clientEvents, EventID, 2))
                 this.watchedEvents[Id(EventID)] = this.clientEvents[Id(EventID)];
         }
@@ -265,6 +269,7 @@ namespace Microsoft.FlightSimulator.SimConnect
 
         public void RequestDataOnSimObject(Enum RequestID, Enum DefineID, uint ObjectID, SIMCONNECT_PERIOD Period, SIMCONNECT_DATA_REQUEST_FLAG Flags, uint origin, uint interval, uint limit)
         {
+            this.sendId++;
             if (this.IsKnown(this.dataDefinitions, DefineID, 2))
                 this.requests.Add(new Request { RequestId = Id(RequestID), DefineId = Id(DefineID) });
         }
@@ -274,6 +279,7 @@ namespace Microsoft.FlightSimulator.SimConnect
         /// </summary>
         public void SetDataOnSimObject(Enum DefineID, uint ObjectID, SIMCONNECT_DATA_SET_FLAG Flags, object pDataSet)
         {
+            this.sendId++;
             if (!this.IsKnown(this.dataDefinitions, DefineID, 1))
                 return;
             List<string> names = this.dataDefinitions[Id(DefineID)];
@@ -326,11 +332,10 @@ namespace Microsoft.FlightSimulator.SimConnect
 
         /// <summary>
         /// An id that was never mapped or defined is answered with an exception (unrecognized id)
-        /// at the next dispatch; index is the argument's position.
+        /// at the next dispatch, with the number of the call and the argument's position.
         /// </summary>
         private bool IsKnown<T>(Dictionary<uint, T> known, Enum id, uint index)
         {
-            this.sendId++;
             if (known.ContainsKey(Id(id)))
                 return true;
             this.pending.Enqueue(new SIMCONNECT_RECV_EXCEPTION { dwID = (uint)SIMCONNECT_RECV_ID.EXCEPTION, dwException = ExceptionUnrecognizedId, dwSendID = this.sendId, dwIndex = index });

@@ -113,11 +113,11 @@ namespace renlaRen.Tests
         }
 
         /// <summary>
-        /// The text of a CDU row; cells are column-major.
+        /// The text of a CDU row, blanks for empty cells; cells are column-major.
         /// </summary>
         public static string Row(CDUData cdu, int row)
         {
-            return new string(Enumerable.Range(0, cdu.ColumnCount).Select(column => (char)cdu.Cells[column * cdu.RowCount + row].Symbol).ToArray()).TrimEnd('\0');
+            return new string(Enumerable.Range(0, cdu.ColumnCount).Select(column => cdu.Cells[column * cdu.RowCount + row].Symbol).Select(symbol => symbol == 0 ? ' ' : (char)symbol).ToArray()).TrimEnd();
         }
 
         public void Dispose()
