@@ -29,11 +29,11 @@ namespace Microsoft.FlightSimulator.SimConnect
     public enum SIMCONNECT_CLIENT_DATA_PERIOD { ONCE, VISUAL_FRAME, ON_SET }
     public enum SIMCONNECT_CLIENT_DATA_REQUEST_FLAG { DEFAULT, CHANGED }
     public enum SIMCONNECT_CLIENT_DATA_SET_FLAG { DEFAULT }
-    public enum SIMCONNECT_EVENT_FLAG { GROUPID_IS_PRIORITY = 0x10 }
-    public enum SIMCONNECT_TEXT_TYPE { PRINT_RED = 0x102 }
-    public enum SIMCONNECT_DATATYPE { FLOAT64 = 4 }
-    public enum SIMCONNECT_PERIOD { SIM_FRAME = 3 }
-    public enum SIMCONNECT_DATA_REQUEST_FLAG { CHANGED = 1 }
+    public enum SIMCONNECT_EVENT_FLAG { GROUPID_IS_PRIORITY }
+    public enum SIMCONNECT_TEXT_TYPE { PRINT_RED }
+    public enum SIMCONNECT_DATATYPE { FLOAT64 }
+    public enum SIMCONNECT_PERIOD { SIM_FRAME }
+    public enum SIMCONNECT_DATA_REQUEST_FLAG { CHANGED }
     public enum SIMCONNECT_DATA_SET_FLAG { DEFAULT }
 
     public class SIMCONNECT_RECV
@@ -78,7 +78,7 @@ namespace Microsoft.FlightSimulator.SimConnect
         /// <summary>
         /// Given as the size of a client data definition: the definition holds one 64-bit integer.
         /// </summary>
-        public const uint SIMCONNECT_CLIENTDATATYPE_INT64 = 0xFFFFFFFA;
+        public const uint SIMCONNECT_CLIENTDATATYPE_INT64 = uint.MaxValue;
 
         private const uint ExceptionUnrecognizedId = 3;
 
@@ -109,7 +109,7 @@ namespace Microsoft.FlightSimulator.SimConnect
         /// Throws COMException where no simulator runs: SIMCONNECT_STANDIN_DIR unset or its folder
         /// missing.
         /// </summary>
-        public SimConnect(string szName, IntPtr hWnd, uint UserEventWin32, WaitHandle hEventHandle, uint ConfigIndex)
+        public SimConnect(string name, IntPtr hWnd, uint userEventWin32, WaitHandle eventHandle, uint configIndex)
         {
             this.folder = Environment.GetEnvironmentVariable("SIMCONNECT_STANDIN_DIR");
             if (string.IsNullOrEmpty(this.folder))
@@ -124,7 +124,7 @@ namespace Microsoft.FlightSimulator.SimConnect
         /// <summary>
         /// Delivers the queued answers, the changed events and the due data, in that order.
         /// </summary>
-        public void ReceiveDispatch(SignalProcDelegate pfcnDispatch)
+        public void ReceiveDispatch(SignalProcDelegate dispatch)
         {
             this.CheckRunning();
 
@@ -157,44 +157,44 @@ namespace Microsoft.FlightSimulator.SimConnect
             }
 
             while (this.pending.Count > 0)
-                pfcnDispatch(this.pending.Dequeue(), 0);
+                dispatch(this.pending.Dequeue(), 0);
         }
 
         #region Client data
 
-        public void MapClientDataNameToID(string szClientDataName, Enum ClientDataID)
+        public void MapClientDataNameToID(string clientDataName, Enum clientDataId)
         {
-            this.clientDataNames[Id(ClientDataID)] = szClientDataName;
+            this.clientDataNames[Id(clientDataId)] = clientDataName;
         }
 
-        public void AddToClientDataDefinition(Enum DefineID, uint dwOffset, uint dwSizeOrType, float fEpsilon, uint DatumID)
+        public void AddToClientDataDefinition(Enum defineId, uint offset, uint sizeOrType, float epsilon, uint datumId)
         {
-            this.clientDefinitions[Id(DefineID)] = new[] { dwOffset, dwSizeOrType };
+            this.clientDefinitions[Id(defineId)] = new[] { offset, sizeOrType };
         }
 
-        public void RegisterStruct<RECV, T>(Enum dwID)
+        public void RegisterStruct<RECV, T>(Enum defineId)
         {
-            this.clientStructs[Id(dwID)] = typeof(T);
+            this.clientStructs[Id(defineId)] = typeof(T);
         }
 
-        public void RequestClientData(Enum ClientDataID, Enum RequestID, Enum DefineID, SIMCONNECT_CLIENT_DATA_PERIOD Period, SIMCONNECT_CLIENT_DATA_REQUEST_FLAG Flags, uint origin, uint interval, uint limit)
+        public void RequestClientData(Enum clientDataId, Enum requestId, Enum defineId, SIMCONNECT_CLIENT_DATA_PERIOD period, SIMCONNECT_CLIENT_DATA_REQUEST_FLAG flags, uint origin, uint interval, uint limit)
         {
             this.sendId++;
-            if (this.IsKnown(this.clientDataNames, ClientDataID, 1) && this.IsKnown(this.clientDefinitions, DefineID, 3))
-                this.requests.Add(new Request { RequestId = Id(RequestID), DefineId = Id(DefineID), Area = this.clientDataNames[Id(ClientDataID)], Once = Period == SIMCONNECT_CLIENT_DATA_PERIOD.ONCE });
+            if (this.IsKnown(this.clientDataNames, clientDataId, 1) && this.IsKnown(this.clientDefinitions, defineId, 3))
+                this.requests.Add(new Request { RequestId = Id(requestId), DefineId = Id(defineId), Area = this.clientDataNames[Id(clientDataId)], Once = period == SIMCONNECT_CLIENT_DATA_PERIOD.ONCE });
         }
 
         /// <summary>
         /// Writes the value into the area's file at the definition's offset.
         /// </summary>
-        public void SetClientData(Enum ClientDataID, Enum DefineID, SIMCONNECT_CLIENT_DATA_SET_FLAG Flags, uint dwReserved, object pDataSet)
+        public void SetClientData(Enum clientDataId, Enum defineId, SIMCONNECT_CLIENT_DATA_SET_FLAG flags, uint reserved, object data)
         {
             this.sendId++;
-            if (!this.IsKnown(this.clientDataNames, ClientDataID, 1) || !this.IsKnown(this.clientDefinitions, DefineID, 2))
+            if (!this.IsKnown(this.clientDataNames, clientDataId, 1) || !this.IsKnown(this.clientDefinitions, defineId, 2))
                 return;
-            string area = this.clientDataNames[Id(ClientDataID)];
-            uint[] definition = this.clientDefinitions[Id(DefineID)];
-            byte[] bytes = definition[1] == SIMCONNECT_CLIENTDATATYPE_INT64 ? BitConverter.GetBytes(Convert.ToUInt64(pDataSet)) : ToBytes(pDataSet);
+            string area = this.clientDataNames[Id(clientDataId)];
+            uint[] definition = this.clientDefinitions[Id(defineId)];
+            byte[] bytes = definition[1] == SIMCONNECT_CLIENTDATATYPE_INT64 ? BitConverter.GetBytes(Convert.ToUInt64(data)) : ToBytes(data);
 
             byte[] content = this.ReadBytes(area) ?? new byte[0];
             if (content.Length < definition[0] + bytes.Length)
@@ -221,69 +221,69 @@ namespace Microsoft.FlightSimulator.SimConnect
 
         #region Events
 
-        public void MapClientEventToSimEvent(Enum EventID, string EventName)
+        public void MapClientEventToSimEvent(Enum eventId, string eventName)
         {
-            this.clientEvents[Id(EventID)] = EventName;
+            this.clientEvents[Id(eventId)] = eventName;
         }
 
-        public void TransmitClientEvent(uint ObjectID, Enum EventID, uint dwData, Enum GroupID, SIMCONNECT_EVENT_FLAG Flags)
+        public void TransmitClientEvent(uint objectId, Enum eventId, uint data, Enum groupId, SIMCONNECT_EVENT_FLAG flags)
         {
             this.sendId++;
-            if (this.IsKnown(this.clientEvents, EventID, 2))
-                this.Send("TransmitClientEvent " + this.clientEvents[Id(EventID)] + " " + dwData);
+            if (this.IsKnown(this.clientEvents, eventId, 2))
+                this.Send("TransmitClientEvent " + this.clientEvents[Id(eventId)] + " " + data);
         }
 
-        public void SubscribeToSystemEvent(Enum EventID, string SystemEventName)
+        public void SubscribeToSystemEvent(Enum eventId, string systemEventName)
         {
-            this.watchedEvents[Id(EventID)] = SystemEventName;
+            this.watchedEvents[Id(eventId)] = systemEventName;
         }
 
-        public void AddClientEventToNotificationGroup(Enum GroupID, Enum EventID, bool bMaskable)
+        public void AddClientEventToNotificationGroup(Enum groupId, Enum eventId, bool maskable)
         {
             this.sendId++;
-            if (this.IsKnown(this.clientEvents, EventID, 2))
-                this.watchedEvents[Id(EventID)] = this.clientEvents[Id(EventID)];
+            if (this.IsKnown(this.clientEvents, eventId, 2))
+                this.watchedEvents[Id(eventId)] = this.clientEvents[Id(eventId)];
         }
 
-        public void SetNotificationGroupPriority(Enum GroupID, uint uPriority)
+        public void SetNotificationGroupPriority(Enum groupId, uint priority)
         {
-            this.Send("SetNotificationGroupPriority " + GroupID + " " + uPriority);
+            this.Send("SetNotificationGroupPriority " + groupId + " " + priority);
         }
 
         #endregion
 
         #region Simulation variables
 
-        public void AddToDataDefinition(Enum DefineID, string DatumName, string UnitsName, SIMCONNECT_DATATYPE DatumType, float fEpsilon, uint DatumID)
+        public void AddToDataDefinition(Enum defineId, string name, string units, SIMCONNECT_DATATYPE type, float epsilon, uint datumId)
         {
             List<string> names;
-            if (!this.dataDefinitions.TryGetValue(Id(DefineID), out names))
-                this.dataDefinitions[Id(DefineID)] = names = new List<string>();
-            names.Add(DatumName);
+            if (!this.dataDefinitions.TryGetValue(Id(defineId), out names))
+                this.dataDefinitions[Id(defineId)] = names = new List<string>();
+            names.Add(name);
         }
 
-        public void RegisterDataDefineStruct<T>(Enum dwID)
+        public void RegisterDataDefineStruct<T>(Enum defineId)
         {
-            this.dataStructs[Id(dwID)] = typeof(T);
+            this.dataStructs[Id(defineId)] = typeof(T);
         }
 
-        public void RequestDataOnSimObject(Enum RequestID, Enum DefineID, uint ObjectID, SIMCONNECT_PERIOD Period, SIMCONNECT_DATA_REQUEST_FLAG Flags, uint origin, uint interval, uint limit)
+        public void RequestDataOnSimObject(Enum requestId, Enum defineId, uint objectId, SIMCONNECT_PERIOD period, SIMCONNECT_DATA_REQUEST_FLAG flags, uint origin, uint interval, uint limit)
         {
             this.sendId++;
-            if (this.IsKnown(this.dataDefinitions, DefineID, 2))
-                this.requests.Add(new Request { RequestId = Id(RequestID), DefineId = Id(DefineID) });
+            if (this.IsKnown(this.dataDefinitions, defineId, 2))
+                this.requests.Add(new Request { RequestId = Id(requestId), DefineId = Id(defineId) });
         }
 
         /// <summary>
         /// Writes the struct's values, in the definition's order, into the file SimVars.
         /// </summary>
-        public void SetDataOnSimObject(Enum DefineID, uint ObjectID, SIMCONNECT_DATA_SET_FLAG Flags, object pDataSet)
+        public void SetDataOnSimObject(Enum defineId, uint objectId, SIMCONNECT_DATA_SET_FLAG flags, object data)
         {
             this.sendId++;
-            if (!this.IsKnown(this.dataDefinitions, DefineID, 1))
+            if (!this.IsKnown(this.dataDefinitions, defineId, 1))
                 return;
-            List<string> names = this.dataDefinitions[Id(DefineID)];
-            byte[] bytes = ToBytes(pDataSet);
+            List<string> names = this.dataDefinitions[Id(defineId)];
+            byte[] bytes = ToBytes(data);
             Dictionary<string, string> simVars = this.ReadSimVarFile() ?? new Dictionary<string, string>();
             var written = new List<string>();
             for (int i = 0; i < names.Count; i++)
@@ -315,14 +315,14 @@ namespace Microsoft.FlightSimulator.SimConnect
 
         #endregion
 
-        public void RequestSystemState(Enum RequestID, string szState)
+        public void RequestSystemState(Enum requestId, string state)
         {
-            this.pending.Enqueue(new SIMCONNECT_RECV_SYSTEM_STATE { dwID = (uint)SIMCONNECT_RECV_ID.SYSTEM_STATE, dwRequestID = Id(RequestID), szString = this.ReadText(szState) ?? "" });
+            this.pending.Enqueue(new SIMCONNECT_RECV_SYSTEM_STATE { dwID = (uint)SIMCONNECT_RECV_ID.SYSTEM_STATE, dwRequestID = Id(requestId), szString = this.ReadText(state) ?? "" });
         }
 
-        public void Text(SIMCONNECT_TEXT_TYPE type, float fTimeSeconds, Enum EventID, object pDataSet)
+        public void Text(SIMCONNECT_TEXT_TYPE type, float seconds, Enum eventId, object text)
         {
-            this.Send("Text " + type + " " + fTimeSeconds.ToString(CultureInfo.InvariantCulture) + " " + pDataSet);
+            this.Send("Text " + type + " " + seconds.ToString(CultureInfo.InvariantCulture) + " " + text);
         }
 
         private static uint Id(Enum id)
