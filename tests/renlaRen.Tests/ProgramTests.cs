@@ -50,7 +50,9 @@ namespace renlaRen.Tests
                         Assert.Contains("After SimConnect Constructor!", connection.MessageLog);
 
                         host.Kill();
-                        Assert.True(program.WaitForExit(20000));
+                        // Under load Mono may hold the ended process up to a minute, while an idle
+                        // thread-pool worker that missed the shutdown waits out its idle timeout.
+                        Assert.True(program.WaitForExit(90000));
                     }
                     finally
                     {
