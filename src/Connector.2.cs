@@ -427,9 +427,9 @@ namespace FSConnector
 
             // One struct type is registered for all three CDUs, because they share the same
             // layout.
-            this.simConnectCommunicator.RegisterStruct<SIMCONNECT_RECV_CLIENT_DATA, TFDi_MD11_CDUData>(TFDi_MD11_ClientIDs.L_CDUClientId);
-            this.simConnectCommunicator.RegisterStruct<SIMCONNECT_RECV_CLIENT_DATA, TFDi_MD11_CDUData>(TFDi_MD11_ClientIDs.C_CDUClientId);
-            this.simConnectCommunicator.RegisterStruct<SIMCONNECT_RECV_CLIENT_DATA, TFDi_MD11_CDUData>(TFDi_MD11_ClientIDs.R_CDUClientId);
+            this.simConnectCommunicator.RegisterStruct<SIMCONNECT_RECV_CLIENT_DATA, TFDi_MD11_CDUData>(TFDi_MD11_DefineIDs.LCDUData);
+            this.simConnectCommunicator.RegisterStruct<SIMCONNECT_RECV_CLIENT_DATA, TFDi_MD11_CDUData>(TFDi_MD11_DefineIDs.CCDUData);
+            this.simConnectCommunicator.RegisterStruct<SIMCONNECT_RECV_CLIENT_DATA, TFDi_MD11_CDUData>(TFDi_MD11_DefineIDs.RCDUData);
 
 
             // All three IDs map to the one area named "MD11MCDU". The definitions place the blocks

@@ -91,7 +91,12 @@ namespace FSConnector
 
                     //Get Process
                     List<Process> pl = new List<Process>(); // Use list types in case of multiple entries, which we should cover since the process names may change in the future without adjacent adjustments in the clients
-                    Process p = Process.GetProcessById(parentProcessId);
+                    Process p = null;
+                    try
+                    {
+                        p = Process.GetProcessById(parentProcessId);
+                    }
+                    catch (ArgumentException) { }
                     if (p != null)
                     {
                         pl.Add(p);

@@ -15,8 +15,13 @@ namespace renlaRen.Tests
     /// </summary>
     public class ProgramTests
     {
-        [Fact]
-        public void ProgramServesTheHostAndStopsWhenTheHostExits()
+        /// <summary>
+        /// The host is named as the program's fallback looks for it, when the id it sent is gone.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ProgramServesTheHostAndStopsWhenTheHostExits(bool hostIdIsGone)
         {
             string folder = Path.Combine(Path.GetTempPath(), "renlaRen.Tests." + Guid.NewGuid().ToString("N"));
             string simulator = Path.Combine(folder, "simulator");
@@ -25,8 +30,11 @@ namespace renlaRen.Tests
             foreach (string file in new[] { "renlaRen.exe", "FSConnectorEntities.dll", "Microsoft.FlightSimulator.SimConnect.dll" })
                 File.Copy(Path.Combine(built, file), Path.Combine(folder, file));
 
+            File.Copy("/bin/sleep", Path.Combine(folder, "obdeRex"));
+
             var callbacks = new List<InvokeCallbackCommand>();
-            using (Process host = Process.Start("sleep", "60"))
+            using (Process gone = Process.Start("true"))
+            using (Process host = Process.Start(Path.Combine(folder, "obdeRex"), "60"))
             using (var server = new CommandServer(FSConnectorConstants.obdeRexCommandServerName, FSConnectorConstants.renlaRenCommandServerName))
             {
                 server.CommandReceived += (sender, e) => { lock (callbacks) callbacks.Add((InvokeCallbackCommand)e.Command); };
@@ -36,7 +44,7 @@ namespace renlaRen.Tests
                 {
                     try
                     {
-                        var initialization = (InitializationResponse)WaitForAnswer(server, new InvokeMethodCommand(MethodName.InitializeConnector, host.Id));
+                        var initialization = (InitializationResponse)WaitForAnswer(server, new InvokeMethodCommand(MethodName.InitializeConnector, hostIdIsGone && gone.WaitForExit(10000) ? gone.Id : host.Id));
                         Assert.True(initialization.Succeeded);
                         Assert.False(initialization.SimConnectDLLIsMissing);
 
@@ -58,6 +66,8 @@ namespace renlaRen.Tests
                     {
                         if (!program.HasExited)
                             program.Kill();
+                        if (!host.HasExited)
+                            host.Kill();
                     }
                 }
             }
