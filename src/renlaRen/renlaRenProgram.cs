@@ -118,6 +118,8 @@ namespace renlaRen
                     {
                         if (e.FileName.Contains("Microsoft.FlightSimulator.SimConnect", StringComparison.InvariantCultureIgnoreCase))
                             connector.SimConnectDLLIsMissing = true;
+                        else
+                            LogMessage("Error running test: " + e.ToString());
                     }
                     catch (Exception ex)
                     {
