@@ -204,9 +204,9 @@ namespace FSConnector
             catch (Exception exc)
             {
                 //Only send exception info once for messages
-                if (!exceptionSignalProcFunc_ASCRJ)
+                if (!exceptionSignalProcFunc_ASCRJ_Caught)
                 {
-                    exceptionSignalProcFunc_ASCRJ = true;
+                    exceptionSignalProcFunc_ASCRJ_Caught = true;
                     CallLogMessage("Exception in SignalProcFunc_ASCRJ: " + exc.ToString());
                 }
             }

@@ -119,8 +119,8 @@ namespace FSConnector
                 // A "#" followed by the decimal number maps a client event to a simulator event by
                 // its numeric ID, not by name. For example, a value of 70000 becomes "#70000". The
                 // "0" format writes the integer with no separators.
-                string testID = string.Format("#{0:0}", (int)(control));
-                simConnectCommunicator.MapClientEventToSimEvent(control, testID);
+                string clientEventName = string.Format("#{0:0}", (int)(control));
+                simConnectCommunicator.MapClientEventToSimEvent(control, clientEventName);
             }
             
         }
@@ -348,8 +348,8 @@ namespace FSConnector
             {
                 // Every distinct event value is mapped by numeric ID, in the same "#<number>" form
                 // used for the 777.
-                string testID = string.Format("#{0:0}", (int)(control));
-                simConnectCommunicator.MapClientEventToSimEvent(control, testID);
+                string clientEventName = string.Format("#{0:0}", (int)(control));
+                simConnectCommunicator.MapClientEventToSimEvent(control, clientEventName);
             }
 
         }

@@ -91,50 +91,50 @@ namespace FSConnector
 
                                 case PMDG_B777X_MSFS_DataRequestIDs.CDULDataRequestRepetitive:   // Both: LScreenOnce and LScreenChanged had the same pCount and ScreenOnce only has to be disabled once it is on for ScreenChanged!
                                 case PMDG_B777X_MSFS_DataRequestIDs.CDULDataRequestUpdate:
-                                    PMDG_B777X_CDU_Screen stateGCDUL = (PMDG_B777X_CDU_Screen)clientData.dwData[0];
+                                    PMDG_B777X_CDU_Screen screenCDUL = (PMDG_B777X_CDU_Screen)clientData.dwData[0];
 
                                     // Cells are copied index for index, so the local Cells array
                                     // must be at least as long as the incoming one. The symbol is
                                     // narrowed to ushort.
-                                    for (int i = 0; i < stateGCDUL.Cells.Length; i++)
+                                    for (int i = 0; i < screenCDUL.Cells.Length; i++)
                                     {
-                                        pmdg_B777X_CDUL.Cells[i].Color = stateGCDUL.Cells[i].Color;
-                                        pmdg_B777X_CDUL.Cells[i].Flags = stateGCDUL.Cells[i].Flags;
-                                        pmdg_B777X_CDUL.Cells[i].Symbol = (ushort)stateGCDUL.Cells[i].Symbol;
+                                        pmdg_B777X_CDUL.Cells[i].Color = screenCDUL.Cells[i].Color;
+                                        pmdg_B777X_CDUL.Cells[i].Flags = screenCDUL.Cells[i].Flags;
+                                        pmdg_B777X_CDUL.Cells[i].Symbol = (ushort)screenCDUL.Cells[i].Symbol;
                                     }
 
                                     // Power comes from the screen message, not the state block. A
                                     // CDU can therefore show its lights before its power flag is
                                     // known.
-                                    pmdg_B777X_CDUL.IsPowered = stateGCDUL.Powered;
+                                    pmdg_B777X_CDUL.IsPowered = screenCDUL.Powered;
                                     break;
 
                                 case PMDG_B777X_MSFS_DataRequestIDs.CDURDataRequestRepetitive:   // Both: RScreenOnce and RScreenChanged had the same pCount and ScreenOnce only has to be disabled once it is on for ScreenChanged!
                                 case PMDG_B777X_MSFS_DataRequestIDs.CDURDataRequestUpdate:
-                                    PMDG_B777X_CDU_Screen stateGCDUR = (PMDG_B777X_CDU_Screen)clientData.dwData[0];
+                                    PMDG_B777X_CDU_Screen screenCDUR = (PMDG_B777X_CDU_Screen)clientData.dwData[0];
 
-                                    for (int i = 0; i < stateGCDUR.Cells.Length; i++)
+                                    for (int i = 0; i < screenCDUR.Cells.Length; i++)
                                     {
-                                        pmdg_B777X_CDUR.Cells[i].Color = stateGCDUR.Cells[i].Color;
-                                        pmdg_B777X_CDUR.Cells[i].Flags = stateGCDUR.Cells[i].Flags;
-                                        pmdg_B777X_CDUR.Cells[i].Symbol = (ushort)stateGCDUR.Cells[i].Symbol;
+                                        pmdg_B777X_CDUR.Cells[i].Color = screenCDUR.Cells[i].Color;
+                                        pmdg_B777X_CDUR.Cells[i].Flags = screenCDUR.Cells[i].Flags;
+                                        pmdg_B777X_CDUR.Cells[i].Symbol = (ushort)screenCDUR.Cells[i].Symbol;
                                     }
 
-                                    pmdg_B777X_CDUR.IsPowered = stateGCDUR.Powered;
+                                    pmdg_B777X_CDUR.IsPowered = screenCDUR.Powered;
                                     break;
 
                                 case PMDG_B777X_MSFS_DataRequestIDs.CDUCDataRequestRepetitive:   // Both: CScreenOnce and CScreenChanged had the same pCount and ScreenOnce only has to be disabled once it is on for ScreenChanged!
                                 case PMDG_B777X_MSFS_DataRequestIDs.CDUCDataRequestUpdate:
-                                    PMDG_B777X_CDU_Screen stateGCDUC = (PMDG_B777X_CDU_Screen)clientData.dwData[0];
+                                    PMDG_B777X_CDU_Screen screenCDUC = (PMDG_B777X_CDU_Screen)clientData.dwData[0];
 
-                                    for (int i = 0; i < stateGCDUC.Cells.Length; i++)
+                                    for (int i = 0; i < screenCDUC.Cells.Length; i++)
                                     {
-                                        pmdg_B777X_CDUC.Cells[i].Color = stateGCDUC.Cells[i].Color;
-                                        pmdg_B777X_CDUC.Cells[i].Flags = stateGCDUC.Cells[i].Flags;
-                                        pmdg_B777X_CDUC.Cells[i].Symbol = (ushort)stateGCDUC.Cells[i].Symbol;
+                                        pmdg_B777X_CDUC.Cells[i].Color = screenCDUC.Cells[i].Color;
+                                        pmdg_B777X_CDUC.Cells[i].Flags = screenCDUC.Cells[i].Flags;
+                                        pmdg_B777X_CDUC.Cells[i].Symbol = (ushort)screenCDUC.Cells[i].Symbol;
                                     }
 
-                                    pmdg_B777X_CDUC.IsPowered = stateGCDUC.Powered;
+                                    pmdg_B777X_CDUC.IsPowered = screenCDUC.Powered;
                                     break;
                             }
                         }
@@ -203,9 +203,9 @@ namespace FSConnector
             {
                 // Add control to request preparation:
                 //
-                string keyVariable = string.Format("#{0:0}", (int)control);
+                string clientEventName = string.Format("#{0:0}", (int)control);
 
-                simConnectCommunicator.MapClientEventToSimEvent(control, keyVariable);
+                simConnectCommunicator.MapClientEventToSimEvent(control, clientEventName);
             }
 
 
@@ -370,8 +370,8 @@ namespace FSConnector
             }
             catch (Exception exc)
             {
-                if (!this.exceptionSignalProcFunc_TFDi_B717) {
-                    this.exceptionSignalProcFunc_TFDi_B717 = true;
+                if (!this.exceptionSignalProcFunc_TFDi_B717_Caught) {
+                    this.exceptionSignalProcFunc_TFDi_B717_Caught = true;
 
                     CallLogMessage("Exception in SignalProcFunc_TFDi_B717: " + exc.ToString());
                 }
@@ -415,9 +415,9 @@ namespace FSConnector
             {
                 // Add control to request preparation:
                 //
-                string keyVariable = string.Format("#{0:0}", (int)control);
+                string clientEventName = string.Format("#{0:0}", (int)control);
 
-                this.simConnectCommunicator.MapClientEventToSimEvent(control, keyVariable);
+                this.simConnectCommunicator.MapClientEventToSimEvent(control, clientEventName);
             }
 
             // 
@@ -605,9 +605,9 @@ namespace FSConnector
             }
             catch (Exception exc)
             {
-                if (!this.exceptionSignalProcFunc_TFDi_MD11)
+                if (!this.exceptionSignalProcFunc_TFDi_MD11_Caught)
                 {
-                    this.exceptionSignalProcFunc_TFDi_MD11 = true;
+                    this.exceptionSignalProcFunc_TFDi_MD11_Caught = true;
 
                     CallLogMessage("Exception in SignalProcFunc_TFDi_MD11: " + exc.ToString());
                 }

@@ -81,8 +81,8 @@ namespace FSConnector
             // #3: Initiate Watchdog
             if (!this.watchdogRunning)
             {
-                // The watchdog runs on a thread-pool thread and blocks in WaitForExit for as long
-                // as the parent process lives, so it holds that pool thread for the whole session.
+                // The watchdog runs on a thread-pool thread and polls the parent process for as
+                // long as it lives, so it holds that pool thread for the whole session.
                 // watchdogRunning is set only once the work item starts, so calls made before then
                 // can each queue their own watchdog.
                 ThreadPool.QueueUserWorkItem((x) =>
@@ -90,33 +90,33 @@ namespace FSConnector
                     this.watchdogRunning = true;
 
                     //Get Process
-                    List<Process> pl = new List<Process>(); // Use list types in case of multiple entries, which we should cover since the process names may change in the future without adjacent adjustments in the clients
-                    Process p = null;
+                    List<Process> processes = new List<Process>(); // Use list types in case of multiple entries, which we should cover since the process names may change in the future without adjacent adjustments in the clients
+                    Process parentProcess = null;
                     try
                     {
-                        p = Process.GetProcessById(parentProcessId);
+                        parentProcess = Process.GetProcessById(parentProcessId);
                     }
                     catch (ArgumentException) { }
-                    if (p != null)
+                    if (parentProcess != null)
                     {
-                        pl.Add(p);
+                        processes.Add(parentProcess);
                     }
 
                     // The process-name lookup is a fallback, used only when the parent id gave no
                     // process.
-                    if (pl.Count == 0)
+                    if (processes.Count == 0)
                     {
-                        pl.AddRange(Process.GetProcessesByName("obdeRex") );
+                        processes.AddRange(Process.GetProcessesByName("obdeRex") );
                     }
 
                     // Only exactly one candidate is watched. With zero or several matches no
                     // watchdog waits, and nothing here sets eventStop.
-                    if (pl.Count == 1)
+                    if (processes.Count == 1)
                     {
-                        renlaRen.renlaRenProgram.LogMessage("WatchDog looking for process: " + pl[0].ProcessName);
+                        renlaRen.renlaRenProgram.LogMessage("WatchDog looking for process: " + processes[0].ProcessName);
                         // Polled: under Mono, WaitForExit returns at once for a process that
                         // this one did not start.
-                        while (!pl[0].HasExited)
+                        while (!processes[0].HasExited)
                             Thread.Sleep(250);
                         renlaRen.renlaRenProgram.LogMessage("WatchDog detected process has closed!");
                         try

@@ -39,13 +39,13 @@ namespace FSConnector
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.CDU1_Data_StateOnce!");
 
-                                    InteropMaddogX.MaddogXCDUData maddoxScreenData = (InteropMaddogX.MaddogXCDUData)((object[])(pObjData.dwData))[0];
+                                    InteropMaddogX.MaddogXCDUData maddogScreenData = (InteropMaddogX.MaddogXCDUData)((object[])(pObjData.dwData))[0];
 
-                                    maddogX_CDUL.LightDspyState = maddoxScreenData.DisplayLightOn ? 1 : 0;
-                                    maddogX_CDUL.LightExecState = maddoxScreenData.ExecLightOn ? 1 : 0;
-                                    maddogX_CDUL.LightMsgState = maddoxScreenData.MsgLightOn ? 1 : 0;
-                                    maddogX_CDUL.LightOfstState = maddoxScreenData.OffsetLightOn ? 1 : 0;
-                                    maddogX_CDUL.LightMenuState = maddoxScreenData.MenuLightOn ? 1 : 0;
+                                    maddogX_CDUL.LightDspyState = maddogScreenData.DisplayLightOn ? 1 : 0;
+                                    maddogX_CDUL.LightExecState = maddogScreenData.ExecLightOn ? 1 : 0;
+                                    maddogX_CDUL.LightMsgState = maddogScreenData.MsgLightOn ? 1 : 0;
+                                    maddogX_CDUL.LightOfstState = maddogScreenData.OffsetLightOn ? 1 : 0;
+                                    maddogX_CDUL.LightMenuState = maddogScreenData.MenuLightOn ? 1 : 0;
 
                                     maddogX_CDUL.IsPowered = true;
                                     maddogX_CDUL.AlternatePowerSource = true;
@@ -62,7 +62,7 @@ namespace FSConnector
                                         for (int y = 0; y < 24; y++)
                                         {
                                             int cellIndex = y * 14 + x;
-                                            byte symbol = maddoxScreenData.Data[idx++];
+                                            byte symbol = maddogScreenData.Data[idx++];
                                             byte isLarge = 0;
                                             // A value above 128 carries the large-font marker in
                                             // its high part. It is stored without the marker and
@@ -89,13 +89,13 @@ namespace FSConnector
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.CDU2_Data_StateOnce!");
 
-                                    InteropMaddogX.MaddogXCDUData maddoxScreenData = (InteropMaddogX.MaddogXCDUData)((object[])(pObjData.dwData))[0];
+                                    InteropMaddogX.MaddogXCDUData maddogScreenData = (InteropMaddogX.MaddogXCDUData)((object[])(pObjData.dwData))[0];
 
-                                    maddogX_CDUR.LightDspyState = maddoxScreenData.DisplayLightOn ? 1 : 0;
-                                    maddogX_CDUR.LightExecState = maddoxScreenData.ExecLightOn ? 1 : 0;
-                                    maddogX_CDUR.LightMsgState = maddoxScreenData.MsgLightOn ? 1 : 0;
-                                    maddogX_CDUR.LightOfstState = maddoxScreenData.OffsetLightOn ? 1 : 0;
-                                    maddogX_CDUR.LightMenuState = maddoxScreenData.MenuLightOn ? 1 : 0;
+                                    maddogX_CDUR.LightDspyState = maddogScreenData.DisplayLightOn ? 1 : 0;
+                                    maddogX_CDUR.LightExecState = maddogScreenData.ExecLightOn ? 1 : 0;
+                                    maddogX_CDUR.LightMsgState = maddogScreenData.MsgLightOn ? 1 : 0;
+                                    maddogX_CDUR.LightOfstState = maddogScreenData.OffsetLightOn ? 1 : 0;
+                                    maddogX_CDUR.LightMenuState = maddogScreenData.MenuLightOn ? 1 : 0;
                                     maddogX_CDUR.IsPowered = true;
                                     maddogX_CDUR.AlternatePowerSource = true;
 
@@ -107,7 +107,7 @@ namespace FSConnector
                                         for (int y = 0; y < 24; y++)
                                         {
                                             int cellIndex = y * 14 + x;
-                                            byte symbol = maddoxScreenData.Data[idx++];
+                                            byte symbol = maddogScreenData.Data[idx++];
                                             byte isLarge = 0;
                                             // Values above 128 are split into symbol minus 128
                                             // plus a large flag, as for the left CDU.
@@ -133,16 +133,16 @@ namespace FSConnector
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.CDU1_Data2_StateOnce!");
 
                                     FSConnectorEntities.CDUData screenData1 = maddogX_CDUL;
-                                    InteropMaddogX.MaddogXCDUData2 maddoxScreenData = (InteropMaddogX.MaddogXCDUData2)((object[])(pObjData.dwData))[0];
+                                    InteropMaddogX.MaddogXCDUData2 maddogScreenData = (InteropMaddogX.MaddogXCDUData2)((object[])(pObjData.dwData))[0];
 
                                     // Only a CDUType of exactly 1 marks the alternative model. Any
                                     // other value, including 0, leaves it false.
-                                    screenData1.IsAlternativeModel = maddoxScreenData.CDUType == 1;
-                                    screenData1.LightDspyState = maddoxScreenData.DisplayLightOn ? 1 : 0;
-                                    screenData1.LightExecState = maddoxScreenData.ExecLightOn ? 1 : 0;
-                                    screenData1.LightMsgState = maddoxScreenData.MsgLightOn ? 1 : 0;
-                                    screenData1.LightOfstState = maddoxScreenData.OffsetLightOn ? 1 : 0;
-                                    screenData1.LightMenuState = maddoxScreenData.MenuLightOn ? 1 : 0;
+                                    screenData1.IsAlternativeModel = maddogScreenData.CDUType == 1;
+                                    screenData1.LightDspyState = maddogScreenData.DisplayLightOn ? 1 : 0;
+                                    screenData1.LightExecState = maddogScreenData.ExecLightOn ? 1 : 0;
+                                    screenData1.LightMsgState = maddogScreenData.MsgLightOn ? 1 : 0;
+                                    screenData1.LightOfstState = maddogScreenData.OffsetLightOn ? 1 : 0;
+                                    screenData1.LightMenuState = maddogScreenData.MenuLightOn ? 1 : 0;
                                     screenData1.IsPowered = true;
                                     screenData1.AlternatePowerSource = true;
 
@@ -156,8 +156,8 @@ namespace FSConnector
                                         for (int y = 0; y < 24; y++)
                                         {
                                             int cellIndex = y * 14 + x;
-                                            byte symbol = maddoxScreenData.Data[idx];
-                                            byte attr = maddoxScreenData.Attributes[idx];
+                                            byte symbol = maddogScreenData.Data[idx];
+                                            byte attr = maddogScreenData.Attributes[idx];
 
                                             screenData1.Cells[cellIndex].Symbol = symbol;
                                             // The same attribute byte is written to both Flags and
@@ -182,15 +182,15 @@ namespace FSConnector
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.CDU2_Data2_StateOnce!");
 
                                     FSConnectorEntities.CDUData screenData2 = maddogX_CDUR;
-                                    InteropMaddogX.MaddogXCDUData2 maddoxScreenData = (InteropMaddogX.MaddogXCDUData2)((object[])(pObjData.dwData))[0];
+                                    InteropMaddogX.MaddogXCDUData2 maddogScreenData = (InteropMaddogX.MaddogXCDUData2)((object[])(pObjData.dwData))[0];
 
-                                    screenData2.IsAlternativeModel = maddoxScreenData.CDUType == 1;
+                                    screenData2.IsAlternativeModel = maddogScreenData.CDUType == 1;
 
-                                    screenData2.LightDspyState = maddoxScreenData.DisplayLightOn ? 1 : 0;
-                                    screenData2.LightExecState = maddoxScreenData.ExecLightOn ? 1 : 0;
-                                    screenData2.LightMsgState = maddoxScreenData.MsgLightOn ? 1 : 0;
-                                    screenData2.LightOfstState = maddoxScreenData.OffsetLightOn ? 1 : 0;
-                                    screenData2.LightMenuState = maddoxScreenData.MenuLightOn ? 1 : 0;
+                                    screenData2.LightDspyState = maddogScreenData.DisplayLightOn ? 1 : 0;
+                                    screenData2.LightExecState = maddogScreenData.ExecLightOn ? 1 : 0;
+                                    screenData2.LightMsgState = maddogScreenData.MsgLightOn ? 1 : 0;
+                                    screenData2.LightOfstState = maddogScreenData.OffsetLightOn ? 1 : 0;
+                                    screenData2.LightMenuState = maddogScreenData.MenuLightOn ? 1 : 0;
                                     screenData2.IsPowered = true;
                                     screenData2.AlternatePowerSource = true;
 
@@ -202,8 +202,8 @@ namespace FSConnector
                                         for (int y = 0; y < 24; y++)
                                         {
                                             int cellIndex = y * 14 + x;
-                                            byte symbol = maddoxScreenData.Data[idx];
-                                            byte attr = maddoxScreenData.Attributes[idx];
+                                            byte symbol = maddogScreenData.Data[idx];
+                                            byte attr = maddogScreenData.Attributes[idx];
 
                                             screenData2.Cells[cellIndex].Symbol = symbol;
                                             // The attribute byte goes into both Flags and Color,
@@ -226,25 +226,25 @@ namespace FSConnector
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.PMS_Data_StateOnce!");
 
-                                    InteropMaddogX.MaddogPMSData maddoxScreenData = (InteropMaddogX.MaddogPMSData)((object[])(pObjData.dwData))[0];
+                                    InteropMaddogX.MaddogPMSData maddogScreenData = (InteropMaddogX.MaddogPMSData)((object[])(pObjData.dwData))[0];
                                     maddogX_PMS.IsPowered = true;
-                                    maddogX_PMS.LightCLBState = (maddoxScreenData.clb != 0) ? 1 : 0;
-                                    maddogX_PMS.LightDESState = (maddoxScreenData.des != 0) ? 1 : 0;
-                                    maddogX_PMS.LightCRZState = (maddoxScreenData.crz != 0) ? 1 : 0;
-                                    maddogX_PMS.LightPMSState = (maddoxScreenData.pms != 0) ? 1 : 0;
+                                    maddogX_PMS.LightCLBState = (maddogScreenData.clb != 0) ? 1 : 0;
+                                    maddogX_PMS.LightDESState = (maddogScreenData.des != 0) ? 1 : 0;
+                                    maddogX_PMS.LightCRZState = (maddogScreenData.crz != 0) ? 1 : 0;
+                                    maddogX_PMS.LightPMSState = (maddogScreenData.pms != 0) ? 1 : 0;
 
                                     // The three selector lights are packed into one bit mask: sel1
                                     // is bit 0, sel2 bit 1, sel3 bit 2. With sel1 and sel3 on, the
                                     // value is 1 | 4 = 5.
-                                    maddogX_PMS.Light123States = (maddoxScreenData.sel1 != 0) ? 1 : 0;
-                                    maddogX_PMS.Light123States |= (maddoxScreenData.sel2 != 0) ? 2 : 0;
-                                    maddogX_PMS.Light123States |= (maddoxScreenData.sel3 != 0) ? 4 : 0;
+                                    maddogX_PMS.Light123States = (maddogScreenData.sel1 != 0) ? 1 : 0;
+                                    maddogX_PMS.Light123States |= (maddogScreenData.sel2 != 0) ? 2 : 0;
+                                    maddogX_PMS.Light123States |= (maddogScreenData.sel3 != 0) ? 4 : 0;
 
                                     byte[][] dataChars = new byte[4][];
-                                    dataChars[0] = maddoxScreenData.row0;
-                                    dataChars[1] = maddoxScreenData.row1;
-                                    dataChars[2] = maddoxScreenData.row2;
-                                    dataChars[3] = maddoxScreenData.row3;
+                                    dataChars[0] = maddogScreenData.row0;
+                                    dataChars[1] = maddogScreenData.row1;
+                                    dataChars[2] = maddogScreenData.row2;
+                                    dataChars[3] = maddogScreenData.row3;
 
                                     // The row count comes from the four rows collected above. Each
                                     // row array must hold at least ColumnCount bytes, or the inner
@@ -276,12 +276,12 @@ namespace FSConnector
                 // Only the first exception from this handler is logged. Later ones are swallowed
                 // silently, because this runs for every SimConnect message and would otherwise
                 // flood the log.
-                if (exceptionSignalProcFunc_MaddogX)
+                if (exceptionSignalProcFunc_MaddogX_Caught)
                 {
                 }
                 else
                 {
-                    exceptionSignalProcFunc_MaddogX = true;
+                    exceptionSignalProcFunc_MaddogX_Caught = true;
                     CallLogMessage("Exception in SignalProcFunc_MaddogX: " + e.ToString());
                 }
             }
@@ -384,33 +384,33 @@ namespace FSConnector
             simConnectCommunicator.MapClientDataNameToID("PMDG_747QOTSII_Control", InteropPMDG.PMDG_B747_InitIDs.PMDG_B747_CONTROL_ID);
             simConnectCommunicator.AddToClientDataDefinition(InteropPMDG.PMDG_B747_InitDefinitions.PMDG_B747_CONTROL_DEFINITION, 0, sizeOfPmdgControl, 0, 0);
 
-            List<FSConnectorEntities.PMDG_B747_ControlEvents> evArray_events = new List<FSConnectorEntities.PMDG_B747_ControlEvents>();
+            List<FSConnectorEntities.PMDG_B747_ControlEvents> controlEvents = new List<FSConnectorEntities.PMDG_B747_ControlEvents>();
             // Enum.GetValues can return the same numeric value more than once when names alias
             // each other. The Contains check keeps each ID once, so no client event is mapped
             // twice.
-            foreach (var a in Enum.GetValues(typeof(FSConnectorEntities.PMDG_B747_ControlEvents)))
+            foreach (var controlEvent in Enum.GetValues(typeof(FSConnectorEntities.PMDG_B747_ControlEvents)))
             {
-                if (!evArray_events.Contains((FSConnectorEntities.PMDG_B747_ControlEvents)a))
+                if (!controlEvents.Contains((FSConnectorEntities.PMDG_B747_ControlEvents)controlEvent))
                 {
-                    evArray_events.Add((FSConnectorEntities.PMDG_B747_ControlEvents)a);
+                    controlEvents.Add((FSConnectorEntities.PMDG_B747_ControlEvents)controlEvent);
                 }
             }
 
-            List<FSConnectorEntities.PMDG_B747_ControlEvents> evArray_eventsExceptions = new List<FSConnectorEntities.PMDG_B747_ControlEvents>();
+            List<FSConnectorEntities.PMDG_B747_ControlEvents> excludedControlEvents = new List<FSConnectorEntities.PMDG_B747_ControlEvents>();
             // These two events are left out of the mapping below; every other value of the enum is
             // registered.
-            evArray_eventsExceptions.Add(FSConnectorEntities.PMDG_B747_ControlEvents.FUEL_INNER_RECIRC_pos_2);
-            evArray_eventsExceptions.Add(FSConnectorEntities.PMDG_B747_ControlEvents.COURSE_1_DEC);
+            excludedControlEvents.Add(FSConnectorEntities.PMDG_B747_ControlEvents.FUEL_INNER_RECIRC_pos_2);
+            excludedControlEvents.Add(FSConnectorEntities.PMDG_B747_ControlEvents.COURSE_1_DEC);
 
-            foreach (var a in evArray_events)
+            foreach (var controlEvent in controlEvents)
             {
-                if (!evArray_eventsExceptions.Contains(a))
+                if (!excludedControlEvents.Contains(controlEvent))
                 {
                     // The event is mapped by number in "#<decimal>" form, so an enum value of
                     // 69632 becomes "#69632". The enum values must therefore equal the add-on's
                     // event numbers.
-                    string eventLocation = string.Format(@"#{0:0}", (int)a); // Це офіційна нотація для івентів в SimConnector-і! Інакше помилка!
-                    simConnectCommunicator.MapClientEventToSimEvent(a, eventLocation);
+                    string clientEventName = string.Format(@"#{0:0}", (int)controlEvent); // Це офіційна нотація для івентів в SimConnector-і! Інакше помилка!
+                    simConnectCommunicator.MapClientEventToSimEvent(controlEvent, clientEventName);
                 }
             }
 

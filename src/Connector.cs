@@ -18,14 +18,13 @@ namespace FSConnector
         private bool exceptionSignalProcFunc_PMDG_NG3_Caught = false;
         /// <summary>
         /// Each of these flags makes the matching handler log only its first exception. They are
-        /// never reset in the code shown, so after that first one the handler's later faults go
-        /// unlogged.
+        /// never reset, so after that first one the handler's later faults go unlogged.
         /// </summary>
         private bool exceptionSignalProcFunc_PMDG_B777X_MSFS_Caught = false;
-        private bool exceptionSignalProcFunc_TFDi_B717 = false;
-        private bool exceptionSignalProcFunc_TFDi_MD11 = false;
-        private bool exceptionSignalProcFunc_ASCRJ = false;
-        private bool exceptionSignalProcFunc_MaddogX = false;
+        private bool exceptionSignalProcFunc_TFDi_B717_Caught = false;
+        private bool exceptionSignalProcFunc_TFDi_MD11_Caught = false;
+        private bool exceptionSignalProcFunc_ASCRJ_Caught = false;
+        private bool exceptionSignalProcFunc_MaddogX_Caught = false;
         /////////////////////////////////////////////////////////////
 
         private Microsoft.FlightSimulator.SimConnect.SimConnect simConnectCommunicator = null;
@@ -196,9 +195,9 @@ namespace FSConnector
                                 //PMDG hack for NG3FL
                                 pmdg_NG3_Data.FLTREC_SwNormal = !pmdg_NG3_Data.FLTREC_SwNormal;
                                 //Translate pmdg_NG3_Data
-                                var pmdg_B737NGX_MSFS_Data = PMDG_NG3_MSFS_Data.FromNG3(pmdg_NG3_Data);
+                                var pmdg_NG3_MSFS_Data = PMDG_NG3_MSFS_Data.FromNG3(pmdg_NG3_Data);
                                 //Set the translated pmdg_NG3_Data
-                                pmdg_B737NG3_StateData.SetSource(ref pmdg_B737NGX_MSFS_Data);
+                                pmdg_B737NG3_StateData.SetSource(ref pmdg_NG3_MSFS_Data);
 
                                 CallOnSetStateData_B737NG3();
                                 // The switch above already narrowed the request to Once or Update.

@@ -219,10 +219,10 @@ namespace renlaRen
             switch (command.Method)
             {
                 case MethodName.InitializeConnector:
-                    bool tryingToInitialize;
-                    // The out value is sent along with the result, so the caller can tell a
-                    // failure from an initialization still in progress.
-                    response = new InitializationResponse(connector.InitializeConnector((int)parameters[0], out tryingToInitialize), tryingToInitialize);
+                    bool simConnectDLLIsMissing;
+                    // The out value is sent along with the result, so the caller learns whether
+                    // the SimConnect library could be loaded.
+                    response = new InitializationResponse(connector.InitializeConnector((int)parameters[0], out simConnectDLLIsMissing), simConnectDLLIsMissing);
                     break;
                 case MethodName.KeepAlive:
                     response = new SucceededResponse(connector.KeepAlive());
@@ -256,10 +256,10 @@ namespace renlaRen
                     break;
                 case MethodName.TryConnect:
                     List<String> status = new List<String>();
-                    bool gettingStatus;
+                    bool connectEncounteredCOMException;
                     // The connector fills the status list, and the same list goes back in the
                     // response.
-                    response = new TryConnectResponse(connector.TryConnect(status, out gettingStatus), gettingStatus, status);
+                    response = new TryConnectResponse(connector.TryConnect(status, out connectEncounteredCOMException), connectEncounteredCOMException, status);
                     break;
                 case MethodName.GetStatus:
                     response = new GetStatusResponse(connector.GetStatus());
@@ -278,8 +278,8 @@ namespace renlaRen
                     response = new SucceededResponse(connector.ProcessSingleCommand());
                     break;
                 case MethodName.ReceiveDispatch:
-                    bool isSimConnectConnected;
-                    response = new ReceiveDispatchResponse(connector.ReceiveDispatch(out isSimConnectConnected), isSimConnectConnected);
+                    bool dispatchEncounteredCOMException;
+                    response = new ReceiveDispatchResponse(connector.ReceiveDispatch(out dispatchEncounteredCOMException), dispatchEncounteredCOMException);
                     break;
                 case MethodName.GetFlightControls:
                     // Yoke and surface positions are read by two separate calls, so they need not
