@@ -69,9 +69,6 @@ namespace FSConnector
         {
             try
             {
-                // The stopwatch times message handling to spot occasional backlog; its result is
-                // not read in this method.
-                Stopwatch msgStats = Stopwatch.StartNew(); //Only occasionally have messages being backlogged
                 SIMCONNECT_RECV_CLIENT_DATA data;
                 switch ((SIMCONNECT_RECV_ID)pData.dwID)
                 {
@@ -199,7 +196,6 @@ namespace FSConnector
                         }
                         break;
                 }
-                msgStats.Stop();
             }
             catch (Exception exc)
             {

@@ -134,8 +134,6 @@ namespace FSConnector
         {
             try
             {
-                Stopwatch watchTotal = Stopwatch.StartNew();
-
                 switch ((SIMCONNECT_RECV_ID)pData.dwID)
                 {
                     // Simulator-side errors come back as messages, not as thrown exceptions. They
@@ -250,8 +248,6 @@ namespace FSConnector
                         }
                 }
 
-                watchTotal.Stop();
-
                 // Handlers get copies, not the live objects, so the next message cannot change a
                 // snapshot a consumer is still reading. The copies are sent on every message,
                 // including exception messages and unrelated ones.
@@ -362,8 +358,6 @@ namespace FSConnector
         {
             try
             {
-                Stopwatch watchTotal = Stopwatch.StartNew();
-
                 switch ((SIMCONNECT_RECV_ID)pData.dwID)
                 {
                     case SIMCONNECT_RECV_ID.SIMCONNECT_RECV_ID_EXCEPTION:
@@ -451,8 +445,6 @@ namespace FSConnector
                             break;
                         }
                 }
-
-                watchTotal.Stop();
 
                 // Only the two 737 units are copied and published. This is done on every message,
                 // whatever its type.

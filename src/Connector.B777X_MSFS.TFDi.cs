@@ -24,9 +24,6 @@ namespace FSConnector
         {
             try
             {
-                // The elapsed time is measured but not otherwise used here.
-                Stopwatch sw = Stopwatch.StartNew();
-
                 switch ((SIMCONNECT_RECV_ID)pData.dwID)
                 {
                     case SIMCONNECT_RECV_ID.SIMCONNECT_RECV_ID_EXCEPTION:
@@ -145,8 +142,6 @@ namespace FSConnector
                 // This point is also reached for exception messages and unrelated request IDs. All
                 // three screens are therefore re-sent after every message, whether or not anything
                 // changed.
-                sw.Stop();
-
 
                 // Listeners get new CDUData objects built from the live ones rather than the
                 // fields themselves. The next message can then update the live objects without
@@ -260,8 +255,6 @@ namespace FSConnector
         {
             try
             {
-                Stopwatch sw = Stopwatch.StartNew();
-
                 switch ((SIMCONNECT_RECV_ID)pData.dwID)
                 {
                     case SIMCONNECT_RECV_ID.SIMCONNECT_RECV_ID_EXCEPTION:
@@ -365,8 +358,6 @@ namespace FSConnector
 
                         break;
                 }
-
-                sw.Stop();
             }
             catch (Exception exc)
             {
@@ -464,8 +455,6 @@ namespace FSConnector
         {
             try
             {
-                Stopwatch sw = Stopwatch.StartNew();
-
                 switch ((SIMCONNECT_RECV_ID)pData.dwID)
                 {
                     case SIMCONNECT_RECV_ID.SIMCONNECT_RECV_ID_EXCEPTION:
@@ -600,8 +589,6 @@ namespace FSConnector
 
                         break;
                 }
-
-                sw.Stop();
             }
             catch (Exception exc)
             {

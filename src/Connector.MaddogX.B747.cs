@@ -13,7 +13,6 @@ namespace FSConnector
         {
             try
             {
-                Stopwatch timeWatcher = Stopwatch.StartNew();
                 switch ((SIMCONNECT_RECV_ID)pData.dwID)
                 {
                     case SIMCONNECT_RECV_ID.SIMCONNECT_RECV_ID_EXCEPTION:
@@ -269,7 +268,6 @@ namespace FSConnector
                         }
                         break;
                 }
-                timeWatcher.Stop();
             }
             catch (Exception e)
             {
@@ -420,7 +418,6 @@ namespace FSConnector
         {
             try
             {
-                Stopwatch timeWatcher = Stopwatch.StartNew();
                 switch ((SIMCONNECT_RECV_ID)pData.dwID)
                 {
                     case SIMCONNECT_RECV_ID.SIMCONNECT_RECV_ID_EXCEPTION:
@@ -538,8 +535,6 @@ namespace FSConnector
                 // Everything from here runs after every message that did not throw, including
                 // exception messages, so all three CDUs are forwarded each time, not just the one
                 // that changed.
-                timeWatcher.Stop();
-
                 FSConnectorEntities.CDUData displayDataL = new FSConnectorEntities.CDUData(pmdg_B747_CDUL);
                 FSConnectorEntities.CDUData displayDataR = new FSConnectorEntities.CDUData(pmdg_B747_CDUR);
                 FSConnectorEntities.CDUData displayDataC = new FSConnectorEntities.CDUData(pmdg_B747_CDUC);
