@@ -135,7 +135,7 @@ namespace FSConnector
                                                 color -= 0x80;
                                             }
 
-                                            asCRJ_CDUL.Cells[dataIndex].Symbol = (UInt16)symbol;
+                                            asCRJ_CDUL.Cells[dataIndex].Symbol = symbol;
                                             asCRJ_CDUL.Cells[dataIndex].Flags = flags;
                                             asCRJ_CDUL.Cells[dataIndex].Color = color;
 
@@ -181,7 +181,7 @@ namespace FSConnector
                                                 color -= 0x80;
                                             }
 
-                                            asCRJ_CDUR.Cells[dataIndex].Symbol = (UInt16)symbol;
+                                            asCRJ_CDUR.Cells[dataIndex].Symbol = symbol;
                                             asCRJ_CDUR.Cells[dataIndex].Flags = flags;
                                             asCRJ_CDUR.Cells[dataIndex].Color = color;
 

@@ -119,7 +119,7 @@ namespace FSConnector
                 // A "#" followed by the decimal number maps a client event to a simulator event by
                 // its numeric ID, not by name. For example, a value of 70000 becomes "#70000". The
                 // "0" format writes the integer with no separators.
-                string clientEventName = string.Format("#{0:0}", (int)(control));
+                string clientEventName = string.Format("#{0:0}", (int)control);
                 simConnectCommunicator.MapClientEventToSimEvent(control, clientEventName);
             }
             
@@ -206,9 +206,7 @@ namespace FSConnector
                                         {
                                             pmdg_B777X_CDUL.Cells[i].Color = cdu.Cells[i].Color;
                                             pmdg_B777X_CDUL.Cells[i].Flags = cdu.Cells[i].Flags;
-                                            // Symbol is narrowed to ushort. A value above 65535
-                                            // would keep only its low 16 bits.
-                                            pmdg_B777X_CDUL.Cells[i].Symbol = (ushort)cdu.Cells[i].Symbol;
+                                            pmdg_B777X_CDUL.Cells[i].Symbol = cdu.Cells[i].Symbol;
                                         }
                                         // Power is copied after the cells, so a reader of this
                                         // object sees the new cells together with the new power
@@ -224,7 +222,7 @@ namespace FSConnector
                                         {
                                             pmdg_B777X_CDUR.Cells[i].Color = cdu.Cells[i].Color;
                                             pmdg_B777X_CDUR.Cells[i].Flags = cdu.Cells[i].Flags;
-                                            pmdg_B777X_CDUR.Cells[i].Symbol = (ushort)cdu.Cells[i].Symbol;
+                                            pmdg_B777X_CDUR.Cells[i].Symbol = cdu.Cells[i].Symbol;
                                         }
                                         pmdg_B777X_CDUR.IsPowered = cdu.Powered;
                                         break;
@@ -237,7 +235,7 @@ namespace FSConnector
                                         {
                                             pmdg_B777X_CDUC.Cells[i].Color = cdu.Cells[i].Color;
                                             pmdg_B777X_CDUC.Cells[i].Flags = cdu.Cells[i].Flags;
-                                            pmdg_B777X_CDUC.Cells[i].Symbol = (ushort)cdu.Cells[i].Symbol;
+                                            pmdg_B777X_CDUC.Cells[i].Symbol = cdu.Cells[i].Symbol;
                                         }
                                         pmdg_B777X_CDUC.IsPowered = cdu.Powered;
                                         break;
@@ -344,7 +342,7 @@ namespace FSConnector
             {
                 // Every distinct event value is mapped by numeric ID, in the same "#<number>" form
                 // used for the 777.
-                string clientEventName = string.Format("#{0:0}", (int)(control));
+                string clientEventName = string.Format("#{0:0}", (int)control);
                 simConnectCommunicator.MapClientEventToSimEvent(control, clientEventName);
             }
 
@@ -422,7 +420,7 @@ namespace FSConnector
                                         {
                                             pmdg_B737NGX_CDUL.Cells[i].Color = cdu.Cells[i].Color;
                                             pmdg_B737NGX_CDUL.Cells[i].Flags = cdu.Cells[i].Flags;
-                                            pmdg_B737NGX_CDUL.Cells[i].Symbol = (ushort)cdu.Cells[i].Symbol;
+                                            pmdg_B737NGX_CDUL.Cells[i].Symbol = cdu.Cells[i].Symbol;
                                         }
                                         pmdg_B737NGX_CDUL.IsPowered = cdu.Powered;
                                         break;
@@ -435,7 +433,7 @@ namespace FSConnector
                                         {
                                             pmdg_B737NGX_CDUR.Cells[i].Color = cdu.Cells[i].Color;
                                             pmdg_B737NGX_CDUR.Cells[i].Flags = cdu.Cells[i].Flags;
-                                            pmdg_B737NGX_CDUR.Cells[i].Symbol = (ushort)cdu.Cells[i].Symbol;
+                                            pmdg_B737NGX_CDUR.Cells[i].Symbol = cdu.Cells[i].Symbol;
                                         }
                                         pmdg_B737NGX_CDUR.IsPowered = cdu.Powered;
                                         break;

@@ -91,13 +91,12 @@ namespace FSConnector
                                     PMDG_B777X_CDU_Screen screenCDUL = (PMDG_B777X_CDU_Screen)clientData.dwData[0];
 
                                     // Cells are copied index for index, so the local Cells array
-                                    // must be at least as long as the incoming one. The symbol is
-                                    // narrowed to ushort.
+                                    // must be at least as long as the incoming one.
                                     for (int i = 0; i < screenCDUL.Cells.Length; i++)
                                     {
                                         pmdg_B777X_CDUL.Cells[i].Color = screenCDUL.Cells[i].Color;
                                         pmdg_B777X_CDUL.Cells[i].Flags = screenCDUL.Cells[i].Flags;
-                                        pmdg_B777X_CDUL.Cells[i].Symbol = (ushort)screenCDUL.Cells[i].Symbol;
+                                        pmdg_B777X_CDUL.Cells[i].Symbol = screenCDUL.Cells[i].Symbol;
                                     }
 
                                     // Power comes from the screen message, not the state block. A
@@ -114,7 +113,7 @@ namespace FSConnector
                                     {
                                         pmdg_B777X_CDUR.Cells[i].Color = screenCDUR.Cells[i].Color;
                                         pmdg_B777X_CDUR.Cells[i].Flags = screenCDUR.Cells[i].Flags;
-                                        pmdg_B777X_CDUR.Cells[i].Symbol = (ushort)screenCDUR.Cells[i].Symbol;
+                                        pmdg_B777X_CDUR.Cells[i].Symbol = screenCDUR.Cells[i].Symbol;
                                     }
 
                                     pmdg_B777X_CDUR.IsPowered = screenCDUR.Powered;
@@ -128,7 +127,7 @@ namespace FSConnector
                                     {
                                         pmdg_B777X_CDUC.Cells[i].Color = screenCDUC.Cells[i].Color;
                                         pmdg_B777X_CDUC.Cells[i].Flags = screenCDUC.Cells[i].Flags;
-                                        pmdg_B777X_CDUC.Cells[i].Symbol = (ushort)screenCDUC.Cells[i].Symbol;
+                                        pmdg_B777X_CDUC.Cells[i].Symbol = screenCDUC.Cells[i].Symbol;
                                     }
 
                                     pmdg_B777X_CDUC.IsPowered = screenCDUC.Powered;

@@ -163,8 +163,6 @@ namespace FSConnector
             // are updated even if a later call throws.
             this.currentFlightControlOverrides = overrideModes;
             this.targetFlightControlYokePosition = yokePosition;
-            _ = this.targetFlightControlYokePosition.AileronPosition;
-            _ = this.targetFlightControlYokePosition.ElevatorPosition;
 
             // The fields are copied one by one into the existing target struct, so any other
             // members it holds keep their previous values.
@@ -483,9 +481,7 @@ namespace FSConnector
                 AircraftType type = GetAircraftType();
                 bool connectionSupported = false;
                 string statusText = "";
-                string aircraftName = "";
-
-                aircraftName = "FSX/P3D";
+                string aircraftName = "FSX/P3D";
 
                 if (!connected)
                 {

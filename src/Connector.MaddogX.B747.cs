@@ -30,7 +30,7 @@ namespace FSConnector
                                     // The first payload value is read as 64 bits, and only its
                                     // upper 32 bits are kept by masking and then dividing by 2^32.
                                     // For example, 0x0000000500000007 gives 5.
-                                    UInt64 unixTimestamp = (UInt64)((Convert.ToInt64(((object[])(pObjData.dwData))[0])) & unchecked((long)0xFFFFFFFF00000000L)) / (UInt64)0x100000000L;
+                                    UInt64 unixTimestamp = (UInt64)((Convert.ToInt64(pObjData.dwData[0])) & unchecked((long)0xFFFFFFFF00000000L)) / (UInt64)0x100000000L;
                                     break;
                                 }
                             case InteropMaddogX.MaddogX_RequestIDs.CDU1_Data_StateOnce:
@@ -38,7 +38,7 @@ namespace FSConnector
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.CDU1_Data_StateOnce!");
 
-                                    InteropMaddogX.MaddogXCDUData maddogScreenData = (InteropMaddogX.MaddogXCDUData)((object[])(pObjData.dwData))[0];
+                                    InteropMaddogX.MaddogXCDUData maddogScreenData = (InteropMaddogX.MaddogXCDUData)pObjData.dwData[0];
 
                                     maddogX_CDUL.LightDspyState = maddogScreenData.DisplayLightOn ? 1 : 0;
                                     maddogX_CDUL.LightExecState = maddogScreenData.ExecLightOn ? 1 : 0;
@@ -88,7 +88,7 @@ namespace FSConnector
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.CDU2_Data_StateOnce!");
 
-                                    InteropMaddogX.MaddogXCDUData maddogScreenData = (InteropMaddogX.MaddogXCDUData)((object[])(pObjData.dwData))[0];
+                                    InteropMaddogX.MaddogXCDUData maddogScreenData = (InteropMaddogX.MaddogXCDUData)pObjData.dwData[0];
 
                                     maddogX_CDUR.LightDspyState = maddogScreenData.DisplayLightOn ? 1 : 0;
                                     maddogX_CDUR.LightExecState = maddogScreenData.ExecLightOn ? 1 : 0;
@@ -131,19 +131,18 @@ namespace FSConnector
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.CDU1_Data2_StateOnce!");
 
-                                    FSConnectorEntities.CDUData screenData1 = maddogX_CDUL;
-                                    InteropMaddogX.MaddogXCDUData2 maddogScreenData = (InteropMaddogX.MaddogXCDUData2)((object[])(pObjData.dwData))[0];
+                                    InteropMaddogX.MaddogXCDUData2 maddogScreenData = (InteropMaddogX.MaddogXCDUData2)pObjData.dwData[0];
 
                                     // Only a CDUType of exactly 1 marks the alternative model. Any
                                     // other value, including 0, leaves it false.
-                                    screenData1.IsAlternativeModel = maddogScreenData.CDUType == 1;
-                                    screenData1.LightDspyState = maddogScreenData.DisplayLightOn ? 1 : 0;
-                                    screenData1.LightExecState = maddogScreenData.ExecLightOn ? 1 : 0;
-                                    screenData1.LightMsgState = maddogScreenData.MsgLightOn ? 1 : 0;
-                                    screenData1.LightOfstState = maddogScreenData.OffsetLightOn ? 1 : 0;
-                                    screenData1.LightMenuState = maddogScreenData.MenuLightOn ? 1 : 0;
-                                    screenData1.IsPowered = true;
-                                    screenData1.AlternatePowerSource = true;
+                                    maddogX_CDUL.IsAlternativeModel = maddogScreenData.CDUType == 1;
+                                    maddogX_CDUL.LightDspyState = maddogScreenData.DisplayLightOn ? 1 : 0;
+                                    maddogX_CDUL.LightExecState = maddogScreenData.ExecLightOn ? 1 : 0;
+                                    maddogX_CDUL.LightMsgState = maddogScreenData.MsgLightOn ? 1 : 0;
+                                    maddogX_CDUL.LightOfstState = maddogScreenData.OffsetLightOn ? 1 : 0;
+                                    maddogX_CDUL.LightMenuState = maddogScreenData.MenuLightOn ? 1 : 0;
+                                    maddogX_CDUL.IsPowered = true;
+                                    maddogX_CDUL.AlternatePowerSource = true;
 
                                     int idx = 0;
                                     // The Data2 layout keeps symbols and attributes in two
@@ -158,17 +157,17 @@ namespace FSConnector
                                             byte symbol = maddogScreenData.Data[idx];
                                             byte attr = maddogScreenData.Attributes[idx];
 
-                                            screenData1.Cells[cellIndex].Symbol = symbol;
+                                            maddogX_CDUL.Cells[cellIndex].Symbol = symbol;
                                             // The same attribute byte is written to both Flags and
                                             // Color, so the consumer must pick out the bits it
                                             // needs from each.
-                                            screenData1.Cells[cellIndex].Flags = attr;
-                                            screenData1.Cells[cellIndex].Color = attr;
+                                            maddogX_CDUL.Cells[cellIndex].Flags = attr;
+                                            maddogX_CDUL.Cells[cellIndex].Color = attr;
                                             idx++;
                                         }
                                     }
 
-                                    FSConnectorEntities.CDUData displayData = new FSConnectorEntities.CDUData(screenData1);
+                                    FSConnectorEntities.CDUData displayData = new FSConnectorEntities.CDUData(maddogX_CDUL);
                                     CallOnSetCDULData_MaddogX(displayData);
                                     break;
                                 }
@@ -180,18 +179,17 @@ namespace FSConnector
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.CDU2_Data2_StateOnce!");
 
-                                    FSConnectorEntities.CDUData screenData2 = maddogX_CDUR;
-                                    InteropMaddogX.MaddogXCDUData2 maddogScreenData = (InteropMaddogX.MaddogXCDUData2)((object[])(pObjData.dwData))[0];
+                                    InteropMaddogX.MaddogXCDUData2 maddogScreenData = (InteropMaddogX.MaddogXCDUData2)pObjData.dwData[0];
 
-                                    screenData2.IsAlternativeModel = maddogScreenData.CDUType == 1;
+                                    maddogX_CDUR.IsAlternativeModel = maddogScreenData.CDUType == 1;
 
-                                    screenData2.LightDspyState = maddogScreenData.DisplayLightOn ? 1 : 0;
-                                    screenData2.LightExecState = maddogScreenData.ExecLightOn ? 1 : 0;
-                                    screenData2.LightMsgState = maddogScreenData.MsgLightOn ? 1 : 0;
-                                    screenData2.LightOfstState = maddogScreenData.OffsetLightOn ? 1 : 0;
-                                    screenData2.LightMenuState = maddogScreenData.MenuLightOn ? 1 : 0;
-                                    screenData2.IsPowered = true;
-                                    screenData2.AlternatePowerSource = true;
+                                    maddogX_CDUR.LightDspyState = maddogScreenData.DisplayLightOn ? 1 : 0;
+                                    maddogX_CDUR.LightExecState = maddogScreenData.ExecLightOn ? 1 : 0;
+                                    maddogX_CDUR.LightMsgState = maddogScreenData.MsgLightOn ? 1 : 0;
+                                    maddogX_CDUR.LightOfstState = maddogScreenData.OffsetLightOn ? 1 : 0;
+                                    maddogX_CDUR.LightMenuState = maddogScreenData.MenuLightOn ? 1 : 0;
+                                    maddogX_CDUR.IsPowered = true;
+                                    maddogX_CDUR.AlternatePowerSource = true;
 
                                     int idx = 0;
                                     // Same parallel symbol/attribute read as the left CDU; both
@@ -204,16 +202,16 @@ namespace FSConnector
                                             byte symbol = maddogScreenData.Data[idx];
                                             byte attr = maddogScreenData.Attributes[idx];
 
-                                            screenData2.Cells[cellIndex].Symbol = symbol;
+                                            maddogX_CDUR.Cells[cellIndex].Symbol = symbol;
                                             // The attribute byte goes into both Flags and Color,
                                             // as for the left CDU.
-                                            screenData2.Cells[cellIndex].Flags = attr;
-                                            screenData2.Cells[cellIndex].Color = attr;
+                                            maddogX_CDUR.Cells[cellIndex].Flags = attr;
+                                            maddogX_CDUR.Cells[cellIndex].Color = attr;
                                             idx++;
                                         }
                                     }
 
-                                    FSConnectorEntities.CDUData displayData = new FSConnectorEntities.CDUData(screenData2);
+                                    FSConnectorEntities.CDUData displayData = new FSConnectorEntities.CDUData(maddogX_CDUR);
                                     CallOnSetCDURData_MaddogX(displayData);
                                     break;
                                 }
@@ -225,7 +223,7 @@ namespace FSConnector
                                 {
                                     renlaRen.renlaRenProgram.LogMessage("FSConnector.InteropMaddogX.MaddogX_RequestIDs.PMS_Data_StateOnce!");
 
-                                    InteropMaddogX.MaddogPMSData maddogScreenData = (InteropMaddogX.MaddogPMSData)((object[])(pObjData.dwData))[0];
+                                    InteropMaddogX.MaddogPMSData maddogScreenData = (InteropMaddogX.MaddogPMSData)pObjData.dwData[0];
                                     maddogX_PMS.IsPowered = true;
                                     maddogX_PMS.LightCLBState = (maddogScreenData.clb != 0) ? 1 : 0;
                                     maddogX_PMS.LightDESState = (maddogScreenData.des != 0) ? 1 : 0;
@@ -274,10 +272,7 @@ namespace FSConnector
                 // Only the first exception from this handler is logged. Later ones are swallowed
                 // silently, because this runs for every SimConnect message and would otherwise
                 // flood the log.
-                if (exceptionSignalProcFunc_MaddogX_Caught)
-                {
-                }
-                else
+                if (!exceptionSignalProcFunc_MaddogX_Caught)
                 {
                     exceptionSignalProcFunc_MaddogX_Caught = true;
                     CallLogMessage("Exception in SignalProcFunc_MaddogX: " + e.ToString());
@@ -289,13 +284,9 @@ namespace FSConnector
         // Aircraft "brand": PMDG B747
         internal void Init_PMDG_B747()
         {
-            uint sizeOfCduScreenData = 0;
-            uint sizeOfDataRef = 0;
-            uint sizeOfPmdgControl = 0;
-
-            sizeOfCduScreenData = (uint)System.Runtime.InteropServices.Marshal.SizeOf(typeof(InteropPMDG.PMDG_B747_CDU_Screen));
-            sizeOfPmdgControl = (uint)System.Runtime.InteropServices.Marshal.SizeOf(typeof(InteropPMDG.PMDG_B747_Control));
-            sizeOfDataRef = (uint)System.Runtime.InteropServices.Marshal.SizeOf(typeof(FSConnectorEntities.PMDG_B747_Data));
+            uint sizeOfCduScreenData = (uint)System.Runtime.InteropServices.Marshal.SizeOf(typeof(InteropPMDG.PMDG_B747_CDU_Screen));
+            uint sizeOfPmdgControl = (uint)System.Runtime.InteropServices.Marshal.SizeOf(typeof(InteropPMDG.PMDG_B747_Control));
+            uint sizeOfDataRef = (uint)System.Runtime.InteropServices.Marshal.SizeOf(typeof(FSConnectorEntities.PMDG_B747_Data));
 
             // Any previous connection and the forwarded data are reset first, so this
             // initialisation can run again, for example after an aircraft change, without stacking
@@ -421,7 +412,6 @@ namespace FSConnector
                 switch ((SIMCONNECT_RECV_ID)pData.dwID)
                 {
                     case SIMCONNECT_RECV_ID.SIMCONNECT_RECV_ID_EXCEPTION:
-                        int revLevelFlag = 0;
                         SIMCONNECT_RECV_EXCEPTION pException = (SIMCONNECT_RECV_EXCEPTION)pData;
 
                         // Exception 31 is only logged here as the legacy-layout case. It is still
@@ -431,10 +421,7 @@ namespace FSConnector
                             CallLogMessage("B747: New data structures not supported, going for legacy");
                         }
 
-                        if (revLevelFlag == 0)
-                        {
-                            PushSimConnectException("SimConnect SignalProcFunc_PMDG_B747", new SimConnectExceptionDescription(pException));
-                        }
+                        PushSimConnectException("SimConnect SignalProcFunc_PMDG_B747", new SimConnectExceptionDescription(pException));
                         break;
 
                     case SIMCONNECT_RECV_ID.SIMCONNECT_RECV_ID_CLIENT_DATA:
@@ -443,7 +430,7 @@ namespace FSConnector
                         {
                             case InteropPMDG.PMDG_B747_DataRequestIDs.DataRequestOnce:
                             case InteropPMDG.PMDG_B747_DataRequestIDs.DataRequestUpdate:
-                                FSConnectorEntities.PMDG_B747_Data dataRef = (FSConnectorEntities.PMDG_B747_Data)((object[])(pObjData.dwData))[0];
+                                FSConnectorEntities.PMDG_B747_Data dataRef = (FSConnectorEntities.PMDG_B747_Data)pObjData.dwData[0];
                                 // Index 0, 1 and 2 select the left, right and centre CDU, matching
                                 // the CDU_L, CDU_R and CDU_C fields below.
                                 pmdg_B747_CDUL.LightExecState = dataRef.IsExecLightOn(0) ? 1 : 0;
@@ -480,53 +467,50 @@ namespace FSConnector
 
                             case InteropPMDG.PMDG_B747_DataRequestIDs.CDULDataRequestRepetitive:
                             case InteropPMDG.PMDG_B747_DataRequestIDs.CDULDataRequestUpdate:
-                                FSConnectorEntities.CDUData screenData1 = pmdg_B747_CDUL;
                                 // The payload may arrive as either the legacy or the current
                                 // screen struct. The type check picks the matching SetCDUData
                                 // overload, and anything that is neither will fail the cast and
                                 // land in the catch.
-                                object o1 = ((object[])(pObjData.dwData))[0];
+                                object o1 = pObjData.dwData[0];
                                 if (o1 is InteropPMDG.PMDG_B747_CDU_Screen_Legacy)
                                 {
                                     InteropPMDG.PMDG_B747_CDU_Screen_Legacy screenData = (InteropPMDG.PMDG_B747_CDU_Screen_Legacy)o1;
-                                    SetCDUData(screenData1, screenData);
+                                    SetCDUData(pmdg_B747_CDUL, screenData);
                                 }
                                 else
                                 {
                                     InteropPMDG.PMDG_B747_CDU_Screen screenData = (InteropPMDG.PMDG_B747_CDU_Screen)o1;
-                                    SetCDUData(screenData1, screenData);
+                                    SetCDUData(pmdg_B747_CDUL, screenData);
                                 }
                                 break;
 
                             case InteropPMDG.PMDG_B747_DataRequestIDs.CDURDataRequestRepetitive:
                             case InteropPMDG.PMDG_B747_DataRequestIDs.CDURDataRequestUpdate:
-                                FSConnectorEntities.CDUData screenData2 = pmdg_B747_CDUR;
-                                object o2 = ((object[])(pObjData.dwData))[0];
+                                object o2 = pObjData.dwData[0];
                                 if (o2 is InteropPMDG.PMDG_B747_CDU_Screen_Legacy)
                                 {
                                     InteropPMDG.PMDG_B747_CDU_Screen_Legacy screenData = (InteropPMDG.PMDG_B747_CDU_Screen_Legacy)o2;
-                                    SetCDUData(screenData2, screenData);
+                                    SetCDUData(pmdg_B747_CDUR, screenData);
                                 }
                                 else
                                 {
                                     InteropPMDG.PMDG_B747_CDU_Screen screenData = (InteropPMDG.PMDG_B747_CDU_Screen)o2;
-                                    SetCDUData(screenData2, screenData);
+                                    SetCDUData(pmdg_B747_CDUR, screenData);
                                 }
                                 break;
 
                             case InteropPMDG.PMDG_B747_DataRequestIDs.CDUCDataRequestRepetitive:
                             case InteropPMDG.PMDG_B747_DataRequestIDs.CDUCDataRequestUpdate:
-                                FSConnectorEntities.CDUData screenData3 = pmdg_B747_CDUC;
-                                object o3 = ((object[])(pObjData.dwData))[0];
+                                object o3 = pObjData.dwData[0];
                                 if (o3 is InteropPMDG.PMDG_B747_CDU_Screen_Legacy)
                                 {
                                     InteropPMDG.PMDG_B747_CDU_Screen_Legacy screenData = (InteropPMDG.PMDG_B747_CDU_Screen_Legacy)o3;
-                                    SetCDUData(screenData3, screenData);
+                                    SetCDUData(pmdg_B747_CDUC, screenData);
                                 }
                                 else
                                 {
                                     InteropPMDG.PMDG_B747_CDU_Screen screenData = (InteropPMDG.PMDG_B747_CDU_Screen)o3;
-                                    SetCDUData(screenData3, screenData);
+                                    SetCDUData(pmdg_B747_CDUC, screenData);
                                 }
                                 break;
                         }
@@ -543,11 +527,7 @@ namespace FSConnector
             catch (Exception e)
             {
                 // Only the first exception from this handler is logged, as in the MaddogX handler.
-                if (exceptionSignalProcFunc_PMDG_B747_Caught)
-                {
-                    // Already logged once, there is no reason to log this multiple times...
-                }
-                else
+                if (!exceptionSignalProcFunc_PMDG_B747_Caught)
                 {
                     exceptionSignalProcFunc_PMDG_B747_Caught = true;
                     CallLogMessage("Exception in SignalProcFunc_PMDG_B747: " + e.ToString());
@@ -568,7 +548,7 @@ namespace FSConnector
             {
                 cdu.Cells[n].Color = screenData.Cells[n].Color;
                 cdu.Cells[n].Flags = screenData.Cells[n].Flags;
-                cdu.Cells[n].Symbol = (ushort)screenData.Cells[n].Symbol;
+                cdu.Cells[n].Symbol = screenData.Cells[n].Symbol;
             }
 
             cdu.IsPowered = screenData.Powered;
@@ -587,7 +567,7 @@ namespace FSConnector
             {
                 cdu.Cells[n].Color = screenData.Cells[n].Color;
                 cdu.Cells[n].Flags = screenData.Cells[n].Flags;
-                cdu.Cells[n].Symbol = (ushort)screenData.Cells[n].Symbol;
+                cdu.Cells[n].Symbol = screenData.Cells[n].Symbol;
             }
 
             cdu.IsPowered = screenData.Powered || screenData.MenuVirtualPower;

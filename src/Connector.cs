@@ -141,7 +141,7 @@ namespace FSConnector
                 // example "#69632" for the value 69632. This ties the enum value straight to the
                 // numbered simulator event.
                 string clientEventName = string.Format("#{0:0}", (uint)pmdg_NG3_Event);
-                simConnectCommunicator.MapClientEventToSimEvent((Enum)pmdg_NG3_Event, clientEventName);
+                simConnectCommunicator.MapClientEventToSimEvent(pmdg_NG3_Event, clientEventName);
             }
         }
 
@@ -217,9 +217,7 @@ namespace FSConnector
                                 {
                                     pmdg_B737NGX_CDUL.Cells[i].Color = pmdg_NGX_CDU_Screen1.Cells[i].Color;
                                     pmdg_B737NGX_CDUL.Cells[i].Flags = pmdg_NGX_CDU_Screen1.Cells[i].Flags;
-                                    // Symbols are narrowed to ushort. Any value above 65535 would
-                                    // wrap.
-                                    pmdg_B737NGX_CDUL.Cells[i].Symbol = (ushort)pmdg_NGX_CDU_Screen1.Cells[i].Symbol;
+                                    pmdg_B737NGX_CDUL.Cells[i].Symbol = pmdg_NGX_CDU_Screen1.Cells[i].Symbol;
                                 }
                                 pmdg_B737NGX_CDUL.IsPowered = pmdg_NGX_CDU_Screen1.Powered;
 
@@ -235,7 +233,7 @@ namespace FSConnector
                                 {
                                     pmdg_B737NGX_CDUR.Cells[i].Color = pmdg_NGX_CDU_Screen2.Cells[i].Color;
                                     pmdg_B737NGX_CDUR.Cells[i].Flags = pmdg_NGX_CDU_Screen2.Cells[i].Flags;
-                                    pmdg_B737NGX_CDUR.Cells[i].Symbol = (ushort)pmdg_NGX_CDU_Screen2.Cells[i].Symbol;
+                                    pmdg_B737NGX_CDUR.Cells[i].Symbol = pmdg_NGX_CDU_Screen2.Cells[i].Symbol;
                                 }
                                 pmdg_B737NGX_CDUR.IsPowered = pmdg_NGX_CDU_Screen2.Powered;
 
@@ -355,7 +353,7 @@ namespace FSConnector
                     // The value is cast to int here but to uint on the NG3 path. For non-negative
                     // enum values both give the same "#n" string.
                     string clientEventName = string.Format("#{0:0}", (int)pmdg_B777X_MSFS_Event);
-                    simConnectCommunicator.MapClientEventToSimEvent((Enum)pmdg_B777X_MSFS_Event, clientEventName);
+                    simConnectCommunicator.MapClientEventToSimEvent(pmdg_B777X_MSFS_Event, clientEventName);
                 }
             }
         }

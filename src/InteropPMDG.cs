@@ -227,7 +227,7 @@ namespace FSConnector
                     int version = 0;
                     writer.Write(version);
 
-                    writer.Write((Int32)Cells.Length);
+                    writer.Write(Cells.Length);
                     for (int i = 0; i < Cells.Length; ++i)
                     {
                         PMDG_B747_CDU_Cell cell = Cells[i];
@@ -298,7 +298,7 @@ namespace FSConnector
                     int version = 1;
                     writer.Write(version);
 
-                    writer.Write((Int32)Cells.Length);
+                    writer.Write(Cells.Length);
                     for (int i = 0; i < Cells.Length; ++i)
                     {
                         PMDG_B747_CDU_Cell cell = Cells[i];
