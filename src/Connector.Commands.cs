@@ -78,7 +78,7 @@ namespace FSConnector
             // missing DLL even though this method still returns true.
             simConnectDLLIsMissing = this.SimConnectDLLIsMissing;
 
-            // #3: Initiate Watchdog
+            // Initiate Watchdog
             if (!this.watchdogRunning)
             {
                 // The watchdog runs on a thread-pool thread and polls the parent process for as
@@ -134,10 +134,10 @@ namespace FSConnector
                 });
             }
 
-            //#4: Log current Startup time difference -> Profiling for further performance improvements of MSFS startup.
+            // Log current Startup time difference -> Profiling for further performance improvements of MSFS startup.
             renlaRen.renlaRenProgram.LogMessage($"Time since startup [ms]: { (DateTime.Now - creationTime).TotalMilliseconds.ToString() }");
 
-            //#5: We should have been initialized with the parentProcessId parameter
+            // We should have been initialized with the parentProcessId parameter
             return true;
         }
         #endregion

@@ -31,9 +31,7 @@ namespace FSConnector
         // new requests go here:
         private enum DataRequestId {
             /// <summary>
-            /// Member order sets the numeric IDs: AIR_PATH_REQUEST is 2, which SignalProcFuncInit
-            /// compares against as a literal, so inserting a member above it breaks aircraft
-            /// detection.
+            /// Member order sets the numeric IDs that SignalProcFuncInit compares against.
             /// </summary>
             DATA_REQUEST,
             CONTROL_REQUEST,
@@ -367,9 +365,8 @@ namespace FSConnector
                     {
                         var state = (SIMCONNECT_RECV_SYSTEM_STATE)pData;
 
-                        // Literal 2 is DataRequestId.AIR_PATH_REQUEST; empty paths are ignored, so
-                        // the last detected aircraft stays.
-                        if (2 == state.dwRequestID && !string.IsNullOrEmpty(state.szString)) { // "AircraftLoaded"
+                        // Empty paths are ignored, so the last detected aircraft stays.
+                        if ((uint)DataRequestId.AIR_PATH_REQUEST == state.dwRequestID && !string.IsNullOrEmpty(state.szString)) { // "AircraftLoaded"
                             AircraftType newAircraftType = AircraftType.None;
 
                             // state.szString: for PMDG: C:\MSFS SDK\PMDG NG3 SDK\SimObjects\Airplanes\PMDG 737-600\PMDG_600_Empty.air
@@ -508,10 +505,7 @@ namespace FSConnector
         private void PushNotificationOnce(string text) {
             var textKey = text.ToUpper().Trim();
 
-            if (handledNotifications.Contains(textKey)) {
-                // nothing - already happend
-            }
-            else {
+            if (!handledNotifications.Contains(textKey)) {
                 handledNotifications.Add(textKey);
                 this.CallLogMessage(text);
             }

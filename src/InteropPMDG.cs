@@ -208,7 +208,7 @@ namespace FSConnector
             /// 336 cells equal CDU_COLUMNS × CDU_ROWS (24 × 14) at 3 bytes each with Pack 1, so the
             /// array is 1008 bytes; it must match the size the simulator sends.
             /// </summary>
-            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 336)]
+            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = CDU_COLUMNS * CDU_ROWS)]
             public PMDG_B747_CDU_Cell[] Cells;
 
             [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]
@@ -274,7 +274,7 @@ namespace FSConnector
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Pack = 1)]
         public struct PMDG_B747_CDU_Screen
         {
-            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 336)]
+            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = CDU_COLUMNS * CDU_ROWS)]
             public PMDG_B747_CDU_Cell[] Cells;
 
             [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]
@@ -351,7 +351,7 @@ namespace FSConnector
             /// Pack 4 here against Pack 1 for the 747 screen; this changes the padding after
             /// Powered and so the marshalled size.
             /// </summary>
-            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 336)]
+            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = CDU_COLUMNS * CDU_ROWS)]
             public PMDG_NGX_CDU_Cell[] Cells;
 
             [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]
@@ -362,7 +362,7 @@ namespace FSConnector
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Pack = 4)]
         public struct PMDG_B777X_CDU_Screen
         {
-            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 336)]
+            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = CDU_COLUMNS * CDU_ROWS)]
             public PMDG_B777X_CDU_Cell[] Cells;
 
             [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]

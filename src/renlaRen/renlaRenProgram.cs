@@ -191,9 +191,9 @@ namespace renlaRen
                     e.Response = HandleCommand((InvokeMethodCommand)e.Command);
                     break;
                 case CommandType.InvokeCallback:
-                    // Cast to BaseCommand so overload resolution picks the handler that rejects
-                    // callbacks.
-                    e.Response = HandleCommand((BaseCommand)(InvokeCallbackCommand)e.Command);
+                    // e.Command is a BaseCommand, so overload resolution picks the handler that
+                    // rejects callbacks.
+                    e.Response = HandleCommand(e.Command);
                     break;
                 default:
                     throw new ApplicationException("Unsupported CommandType: " + e.Command.CommandType.ToString());
