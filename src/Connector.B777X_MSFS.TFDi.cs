@@ -280,10 +280,10 @@ namespace FSConnector
 
                                         // The light values are passed through as integers rather
                                         // than forced to 0 or 1 as for the 777X.
-                                        tfdi_B717_CDUL.LightFailState = (int)stateData.FailLight;
-                                        tfdi_B717_CDUL.LightDspyState = (int)stateData.DisplayLight;
-                                        tfdi_B717_CDUL.LightMsgState = (int)stateData.MessageLight;
-                                        tfdi_B717_CDUL.LightOfstState = (int)stateData.OffsetLight;
+                                        tfdi_B717_CDUL.LightFailState = stateData.FailLight;
+                                        tfdi_B717_CDUL.LightDspyState = stateData.DisplayLight;
+                                        tfdi_B717_CDUL.LightMsgState = stateData.MessageLight;
+                                        tfdi_B717_CDUL.LightOfstState = stateData.OffsetLight;
 
                                         int screenIndex = 0;
                                         for (int i = 0; i < tfdi_B717_CDUL.RowCount; i++)
@@ -325,10 +325,10 @@ namespace FSConnector
                                         tfdi_B717_CDUR.AlternatePowerSource = true;
 
 
-                                        tfdi_B717_CDUR.LightFailState = (int)stateData.FailLight;
-                                        tfdi_B717_CDUR.LightDspyState = (int)stateData.DisplayLight;
-                                        tfdi_B717_CDUR.LightMsgState = (int)stateData.MessageLight;
-                                        tfdi_B717_CDUR.LightOfstState = (int)stateData.OffsetLight;
+                                        tfdi_B717_CDUR.LightFailState = stateData.FailLight;
+                                        tfdi_B717_CDUR.LightDspyState = stateData.DisplayLight;
+                                        tfdi_B717_CDUR.LightMsgState = stateData.MessageLight;
+                                        tfdi_B717_CDUR.LightOfstState = stateData.OffsetLight;
 
                                         int screenIndex = 0;
                                         for (int i = 0; i < tfdi_B717_CDUR.RowCount; i++)
@@ -477,10 +477,10 @@ namespace FSConnector
                                         tfdi_MD11_CDUL.AlternatePowerSource = true;
 
 
-                                        tfdi_MD11_CDUL.LightFailState = (int)stateData.FailLight;
-                                        tfdi_MD11_CDUL.LightDspyState = (int)stateData.DisplayLight;
-                                        tfdi_MD11_CDUL.LightMsgState = (int)stateData.MessageLight;
-                                        tfdi_MD11_CDUL.LightOfstState = (int)stateData.OffsetLight;
+                                        tfdi_MD11_CDUL.LightFailState = stateData.FailLight;
+                                        tfdi_MD11_CDUL.LightDspyState = stateData.DisplayLight;
+                                        tfdi_MD11_CDUL.LightMsgState = stateData.MessageLight;
+                                        tfdi_MD11_CDUL.LightOfstState = stateData.OffsetLight;
 
                                         int screenIndex = 0;
                                         for (int i = 0; i < tfdi_MD11_CDUL.RowCount; i++)
@@ -519,10 +519,10 @@ namespace FSConnector
                                         tfdi_MD11_CDUC.AlternatePowerSource = true;
 
 
-                                        tfdi_MD11_CDUC.LightFailState = (int)stateData.FailLight;
-                                        tfdi_MD11_CDUC.LightDspyState = (int)stateData.DisplayLight;
-                                        tfdi_MD11_CDUC.LightMsgState = (int)stateData.MessageLight;
-                                        tfdi_MD11_CDUC.LightOfstState = (int)stateData.OffsetLight;
+                                        tfdi_MD11_CDUC.LightFailState = stateData.FailLight;
+                                        tfdi_MD11_CDUC.LightDspyState = stateData.DisplayLight;
+                                        tfdi_MD11_CDUC.LightMsgState = stateData.MessageLight;
+                                        tfdi_MD11_CDUC.LightOfstState = stateData.OffsetLight;
 
                                         int screenIndex = 0;
                                         for (int i = 0; i < tfdi_MD11_CDUC.RowCount; i++)
@@ -556,10 +556,10 @@ namespace FSConnector
                                         tfdi_MD11_CDUR.AlternatePowerSource = true;
 
 
-                                        tfdi_MD11_CDUR.LightFailState = (int)stateData.FailLight;
-                                        tfdi_MD11_CDUR.LightDspyState = (int)stateData.DisplayLight;
-                                        tfdi_MD11_CDUR.LightMsgState = (int)stateData.MessageLight;
-                                        tfdi_MD11_CDUR.LightOfstState = (int)stateData.OffsetLight;
+                                        tfdi_MD11_CDUR.LightFailState = stateData.FailLight;
+                                        tfdi_MD11_CDUR.LightDspyState = stateData.DisplayLight;
+                                        tfdi_MD11_CDUR.LightMsgState = stateData.MessageLight;
+                                        tfdi_MD11_CDUR.LightOfstState = stateData.OffsetLight;
 
                                         int screenIndex = 0;
                                         for (int i = 0; i < tfdi_MD11_CDUR.RowCount; i++)

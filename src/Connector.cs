@@ -153,7 +153,7 @@ namespace FSConnector
         {
             try
             {
-                switch ((uint)pData.dwID)
+                switch (pData.dwID)
                 {
                     case (uint)FSConnectorEntities.SimConnectServerEntities.Enums.SIMCONNECT_RECV_ID.SIMCONNECT_RECV_ID_EXCEPTION:
                         Microsoft.FlightSimulator.SimConnect.SIMCONNECT_RECV_EXCEPTION exception = (Microsoft.FlightSimulator.SimConnect.SIMCONNECT_RECV_EXCEPTION)pData;
