@@ -57,6 +57,10 @@ namespace renlaRen.Tests
                         Assert.True(connection.Succeeded);
                         Assert.Contains("After SimConnect Constructor!", connection.MessageLog);
 
+                        // The watchdog looks for the host on a pool thread; the host ends once it is watched.
+                        var watching = Stopwatch.StartNew();
+                        while (!File.ReadAllText(Path.Combine(folder, "FSConnectorLog.log")).Contains("WatchDog looking for process") && watching.Elapsed.TotalSeconds < 30)
+                            Thread.Sleep(100);
                         host.Kill();
                         // Under load Mono may hold the ended process up to a minute, while an idle
                         // thread-pool worker that missed the shutdown waits out its idle timeout.
